@@ -1,0 +1,43 @@
+using System.Data.SqlClient;
+
+using GALRENO.Persistence;
+using GALRENO.UniformAppServices;
+
+namespace GALRENO.CentralServices.CN
+{
+	/// <summary>
+	/// Summary description for CnCodeListName.
+	/// </summary>
+    public class CnCodeListName
+	{
+        public string FieldName;
+        public string ListName;
+        public string FieldDescription;
+	}
+
+    /// <summary>
+    /// A bare value and text pair with no list or category attached.
+    /// </summary>
+    public class CnCodeNameValuePair
+	{
+        public string CodeValue;
+        public string CodeText;
+	}
+
+	public class CnCode
+	{
+        public string ListName;
+        public string CodeValue;
+        public string CodeText;
+        /// <summary>
+        /// An empty CodeCategory makes the code match any category in CodeValueExistsInList(value,
+        /// category).
+        /// </summary>
+        public string CodeCategory;
+        public TrueFalseCharField Historic;
+        public string ExtraText;
+        public string U_VERSION;
+	}
+
+    
+}

@@ -1,0 +1,6 @@
+namespace GALRENO.CentralServices.SC {
+	public class UserRole {
+		public string UserName;
+		public string RoleName;
+	}
+}
