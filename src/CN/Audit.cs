@@ -150,7 +150,7 @@ namespace GALRENO.CentralServices.CN
                 strScreenName = "UFWEB"; 
 
             // record audit only if system preferences allow auditing
-            SiteInfoCache cache = SiteInfoCache.GetCurrentContextSiteInfo(session);
+            SiteInfo cache = SiteInfoCache.GetCurrentContextSiteInfo(session);
             if (!cache.SitePreferences.IsAuditingEnabled())
             {
                 return;

@@ -649,7 +649,7 @@ namespace GALRENO.CentralServices.CN
 				SelectStatement select = new SelectStatement();
 				// The columns and table come from the class map, with no WHERE clause, so every
 				// ward row is returned.
-				select.LoadColumnAndTableListsFromClassMap(ORMetadata.ORMetadataServer.GetClassToDbMap(typeof(CnWard)));
+				select.LoadColumnAndTableListsFromClassMap(Persistence.ORMetadata.ORMetadataServer.GetClassToDbMap(typeof(CnWard)));
 				return session.RetrieveObjectList(select, typeof(CnWard));
 			}
 			catch (Exception ex)
@@ -667,7 +667,7 @@ namespace GALRENO.CentralServices.CN
 			{
 				SelectStatement select = new SelectStatement();
 				// Same as GetWardList: every parish row from the class-mapped table.
-				select.LoadColumnAndTableListsFromClassMap(ORMetadata.ORMetadataServer.GetClassToDbMap(typeof(Parish)));
+				select.LoadColumnAndTableListsFromClassMap(Persistence.ORMetadata.ORMetadataServer.GetClassToDbMap(typeof(Parish)));
 				return session.RetrieveObjectList(select, typeof(Parish));
 			}
 			catch (Exception ex)

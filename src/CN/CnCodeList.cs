@@ -76,12 +76,12 @@ namespace GALRENO.CentralServices.CN
             {
                 foreach (CnCode codeItem in CodeValues)
                 {
-                    if ((codeItem.CodeValue == strCodeValue) && (codeItem.CodeCategory == categoryCode))
+                    if ((codeItem.CodeValue == strCodeValue) && (codeItem.CodeCat == categoryCode))
                     {
                         bValueFound = true;
                         break;
                     }
-                    else if ((codeItem.CodeValue == strCodeValue) && (StringUtils.StringIsNullOrEmpty(codeItem.CodeCategory)))
+                    else if ((codeItem.CodeValue == strCodeValue) && (StringUtils.StringIsNullOrEmpty(codeItem.CodeCat)))
                     {
                         bValueFound = true;
                         break;

@@ -24,20 +24,5 @@ namespace GALRENO.CentralServices.CN
         public string CodeText;
 	}
 
-	public class CnCode
-	{
-        public string ListName;
-        public string CodeValue;
-        public string CodeText;
-        /// <summary>
-        /// An empty CodeCategory makes the code match any category in CodeValueExistsInList(value,
-        /// category).
-        /// </summary>
-        public string CodeCategory;
-        public TrueFalseCharField Historic;
-        public string ExtraText;
-        public string U_VERSION;
-	}
-
     
 }

@@ -112,7 +112,7 @@ namespace GALRENO.CentralServices.CN
 					// sequence.
 					strCompleteSrcSql += " ORDER BY SEGM ASC";
 				    
-                    OleDbConnection dbConn = DbConnection.ConnectionFactory.CreateOledbConnection(session.DatabaseID);
+                    OleDbConnection dbConn = UniformAppServices.DbConnection.ConnectionFactory.CreateOledbConnection(session.DatabaseID);
 				    
                     idrDocTemplate = OleDbHelper.ExecuteReader(dbConn,
 						                            CommandType.Text, strCompleteSrcSql);

@@ -76,7 +76,7 @@ namespace GALRENO.CentralServices.CN
                     // sequence.
                     strSelectSQL +=	" ORDER BY SEGM ASC";
 
-                    System.Data.OleDb.OleDbConnection conn = DbConnection.ConnectionFactory.CreateOledbConnection(session.DatabaseID);
+                    System.Data.OleDb.OleDbConnection conn = UniformAppServices.DbConnection.ConnectionFactory.CreateOledbConnection(session.DatabaseID);
                     dataReader = OleDbHelper.ExecuteReader(conn,CommandType.Text,strSelectSQL);
 
                     int iDataOrdinal = dataReader.GetOrdinal("DATA");

@@ -5,8 +5,6 @@ using GALRENO.UniformAppServices.Cryptography;
 
 namespace GALRENO.CentralServices.SC
 {
-    public enum UserLoginRecordMatchStatus { ValidMatch, LogonTimeMismatch , LoginRecordMissing }
-    public enum LogoutLogType { UserLogout, TerminatedByAdmin, SystemFailure, SessionExpired }
 
 
     public class LoginEngine : IDisposable
@@ -203,7 +201,7 @@ namespace GALRENO.CentralServices.SC
             }
             
             // Get seat counts.
-            int iMaxConcurrentLogins = UniformLicensing.LicenceChecker.GetLicensedSeatCount( siteInfo.SiteID, siteInfo.LicenceString, false );
+            int iMaxConcurrentLogins = UniformAppServices.UniformLicensing.LicenceChecker.GetLicensedSeatCount( siteInfo.SiteID, siteInfo.LicenceString, false );
             int iNumCurrentLogins = UserHelper.GetTotalLoggedInUserCount( m_session );
 
             if ( iNumCurrentLogins >= iMaxConcurrentLogins ) 
@@ -217,7 +215,7 @@ namespace GALRENO.CentralServices.SC
             {
                 ModuleLicence moduleLicence = ModuleLicenceCache.GetModuleLicence( user.HomeModule , m_session );
 
-                if ( UniformLicensing.LicenceChecker.IsModuleLicenceValid( siteInfo.SiteID , moduleLicence.LicenceString , moduleLicence.ModuleCode , moduleLicence.ModuleLevel ) == false ) 
+                if ( UniformAppServices.UniformLicensing.LicenceChecker.IsModuleLicenceValid( siteInfo.SiteID , moduleLicence.LicenceString , moduleLicence.ModuleCode , moduleLicence.ModuleLevel ) == false ) 
                 {
                     throw new UniformException( "UNI-form module licence for module \"" + moduleLicence.ModuleCode + "\" is invalid." );
                 }
@@ -239,9 +237,9 @@ namespace GALRENO.CentralServices.SC
         {
             bool bReturn = false;
 
-            if ( UniformLicensing.LicenceChecker.IsSiteLicenceValid( siteInfo.SiteID , siteInfo.LicenceString ) ) 
+            if ( UniformAppServices.UniformLicensing.LicenceChecker.IsSiteLicenceValid( siteInfo.SiteID , siteInfo.LicenceString ) ) 
             {
-                if ( UniformLicensing.LicenceChecker.IsCheckStringValid( siteInfo.SiteID , siteInfo.CheckString , siteInfo.ExpiryDate.Value ) ) 
+                if ( UniformAppServices.UniformLicensing.LicenceChecker.IsCheckStringValid( siteInfo.SiteID , siteInfo.CheckString , siteInfo.ExpiryDate.Value ) ) 
                 {
                     bReturn = true;
                 }
