@@ -306,7 +306,8 @@ namespace GALRENO.CentralServices.CN
 		/// <param name="correspondenceRecords">The correspondence records to add</param>
 		public void CreateCorrespondenceRecords(Correspondence[] correspondenceRecords)
 		{
-			throw new NotImplementedException("not finished");
+			foreach (Correspondence correspondence in correspondenceRecords)
+				CreateCorrespondenceRecord(correspondence);
 		}
 
 		public String ScreenName

@@ -1,0 +1,106 @@
+// J13: correspondence through CorrespondenceManager on the database.
+using System;
+using System.Linq;
+using GALRENO.CentralServices.CN;
+using GALRENO.CentralServices.SC;
+using GALRENO.CentralServices.SC.Authentication;
+using GALRENO.Persistence;
+using GALRENO.UniformAppServices;
+using Xunit;
+
+namespace GALRENO.CentralServices.Tests
+{
+	public class CorrespondenceTests
+	{
+		/// <summary>A user for technical keys; the database gets a site row when it has none.</summary>
+		internal static UniformUser User()
+		{
+			TestDb.Exec("insert into SCSITEINFO (SITEID, SITENAME) select 'T1', 'Test site' where not exists (select 1 from SCSITEINFO)");
+			return new UniformUser { UserNum = 5, Name = "TESTER" };
+		}
+
+		static Correspondence Letter(string caseKey, string subject)
+		{
+			return new Correspondence { ModuleCode = "PL", ModuleKeyValue = caseKey, Subject = subject, DateReceived = new DateTime(2026, 3, 4) };
+		}
+
+		static string StoredSubject(string key)
+		{
+			return (string)TestDb.Scalar("select SUBJECT from CNCORRES where KEYVAL = @p0", key);
+		}
+
+		[Fact]
+		public void CreatedRecordGetsAGeneratedKeyAndIsListedForItsCase()
+		{
+			string caseKey = TestDb.Unique("C");
+			using (var session = TestDb.Session())
+			{
+				var manager = new CorrespondenceManager(session, new AuthenticationCredentials(User(), TestDb.Alias));
+				Correspondence letter = Letter(caseKey, "Site visit");
+				manager.CreateCorrespondenceRecord(letter);
+				Assert.Equal(13, letter.KeyValue.Length);
+				Assert.Equal("Site visit", StoredSubject(letter.KeyValue));
+
+				Correspondence found = manager.GetCaseCorrespondence(caseKey).Single();
+				Assert.Equal(letter.KeyValue, found.KeyValue);
+				Assert.Equal(new DateTime(2026, 3, 4), found.DateReceived.Value);
+				Assert.Empty(manager.GetCaseCorrespondence(TestDb.Unique("NONE")));
+				Assert.Throws<ArgumentNullException>(() => manager.GetCaseCorrespondence(""));
+			}
+		}
+
+		[Fact]
+		public void CreationNeedsCredentialsOnlyForANewKeyAndRefusesLongValuesBeforeTheDatabase()
+		{
+			string key = TestDb.Unique("K");
+			using (var session = TestDb.Session())
+			{
+				Correspondence keyed = Letter(TestDb.Unique("C"), "Keyed");
+				keyed.KeyValue = key;
+				new CorrespondenceManager(session).CreateCorrespondenceRecord(keyed);
+				Assert.Equal("Keyed", StoredSubject(key));
+			}
+			// No session: a database call would fail with another exception.
+			var noDatabase = new CorrespondenceManager((PersistenceSession)null);
+			Assert.Throws<UniformException>(() => noDatabase.CreateCorrespondenceRecord(Letter("C1", "No key")));
+			Correspondence longModule = Letter("C1", "x"), longCase = Letter(new string('C', 14), "x"), longKey = Letter("C1", "x");
+			longModule.ModuleCode = "PLX";
+			longKey.KeyValue = new string('K', 14);
+			foreach (Correspondence refused in new[] { longModule, longCase, longKey })
+				Assert.Throws<ArgumentOutOfRangeException>(() => noDatabase.CreateCorrespondenceRecord(refused));
+		}
+
+		[Fact]
+		public void UpdateChangesAnExistingRecordAndRefusesAMissingOne()
+		{
+			using (var session = TestDb.Session())
+			{
+				var manager = new CorrespondenceManager(session, new AuthenticationCredentials(User(), TestDb.Alias));
+				Correspondence letter = Letter(TestDb.Unique("C"), "Draft");
+				manager.CreateCorrespondenceRecord(letter);
+				letter.Subject = "Final";
+				manager.UpdateCorrespondenceRecord(letter);
+				Assert.Equal("Final", StoredSubject(letter.KeyValue));
+
+				Correspondence missing = Letter(TestDb.Unique("C"), "Missing");
+				missing.KeyValue = TestDb.Unique("K");
+				Assert.Throws<UniformException>(() => manager.UpdateCorrespondenceRecord(missing));
+				Assert.Null(StoredSubject(missing.KeyValue));
+			}
+		}
+
+		[Fact]
+		public void BatchCreatesEachRecordWithItsOwnKey()
+		{
+			string caseKey = TestDb.Unique("C");
+			using (var session = TestDb.Session())
+			{
+				var manager = new CorrespondenceManager(session, new AuthenticationCredentials(User(), TestDb.Alias));
+				manager.CreateCorrespondenceRecords(new[] { Letter(caseKey, "First"), Letter(caseKey, "Second") });
+				Correspondence[] stored = manager.GetCaseCorrespondence(caseKey);
+				Assert.Equal(new[] { "First", "Second" }, stored.Select(c => c.Subject).OrderBy(s => s).ToArray());
+				Assert.Equal(2, stored.Select(c => c.KeyValue).Distinct().Count());
+			}
+		}
+	}
+}
