@@ -24,10 +24,13 @@ namespace GALRENO.UniformAppServices
 			return value == null ? null : value.Replace("\\", "\\\\");
 		}
 
-		/// <summary>An Oracle date literal, e.g. TO_DATE('14/12/2026 13:45:00','DD/MM/YYYY HH24:MI:SS').</summary>
+		/// <summary>
+		/// A date literal with its time of day, as Oracle's TO_DATE('14/12/2026 13:45:00','DD/MM/YYYY HH24:MI:SS') gives it:
+		/// TIMESTAMP '2026-12-14 13:45:00' (PostgreSQL's to_date would drop the time).
+		/// </summary>
 		public static string DateAsOraToDateString(DateTime value)
 		{
-			return "TO_DATE('" + value.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "','DD/MM/YYYY HH24:MI:SS')";
+			return "TIMESTAMP '" + value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
 		}
 	}
 }
