@@ -102,7 +102,7 @@ namespace GALRENO.CentralServices
             // one calendar day in the direction of travel.
             if (iInterval != 0)
             {
-                int iTmp = getHolidayCountFromDB(datFrom, retval, strDatabaseID);
+                int iTmp = bForward ? getHolidayCountFromDB(datFrom, retval, strDatabaseID) : getHolidayCountFromDB(retval, datFrom, strDatabaseID);
                 //msg has days when the company is closed.
 
                 if (iTmp != 0)
