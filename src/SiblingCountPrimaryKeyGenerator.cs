@@ -93,7 +93,7 @@ namespace GALRENO.CentralServices
                     strAutoGenPKeyWhereClause += m.ColumnName + "=" + strWhereClausePart;
                 }
 
-                if (bPKeyMatchB4)
+                if (bPKeyMatchB4 && strWhereClausePart != null)
                 {
                     bPKeyMatchB4 = false;
                 }
