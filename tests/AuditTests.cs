@@ -22,7 +22,7 @@ namespace GALRENO.CentralServices.Tests
 		/// and kept; the flag is restored and the site cache emptied through SiteInfoCache's own call before and after.</summary>
 		static void WithAuditFlag(string flag, Action body)
 		{
-			TestDb.Exec("insert into SCSITEINFO (SITEID, SITENAME) select 'T1', 'Test site' where not exists (select 1 from SCSITEINFO)");
+			TestDb.EnsureSite();
 			string site;
 			SiteInfoCache.RemoveSiteInfoFromCache(TestDb.Alias);
 			using (var session = TestDb.Session())

@@ -50,7 +50,7 @@ namespace GALRENO.CentralServices.Tests
 		[Fact]
 		public void ValidateOnlyLoginKeepsCredentialsAndFullLoginIsRefusedByLicence()
 		{
-			ScData.EnsureSite();
+			TestDb.EnsureSite();
 			string name = ScData.NewUser("pw");
 			var manager = new UniformAuthenticationManager();
 			LoginResponse response = manager.LoginToUniform(TestDb.Alias, name, "pw", false);
@@ -80,7 +80,7 @@ namespace GALRENO.CentralServices.Tests
 		[Fact]
 		public void LoginValidityIsCheckedAgainstTheLoginRecordAndLogoutEndsIt()
 		{
-			ScData.EnsureSite();
+			TestDb.EnsureSite();
 			string name = ScData.NewUser("pw");
 			var manager = new HostManager();
 			Assert.False(manager.UniformDatabaseLoginIsValid());
@@ -112,7 +112,7 @@ namespace GALRENO.CentralServices.Tests
 		[Fact]
 		public void AspSessionKeepsTheCredentialsOfTheSession()
 		{
-			ScData.EnsureSite();
+			TestDb.EnsureSite();
 			string name = ScData.NewUser("pw");
 			HttpContext context = NewContext("S" + name);
 			HttpContext.Current = context;

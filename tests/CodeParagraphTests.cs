@@ -75,7 +75,7 @@ namespace GALRENO.CentralServices.Tests
 			SetCounter(list, 41);
 			using (var session = TestDb.Session())
 			{
-				CnCodeParagraph p = CnCodeParagraphManager.InsertUniqueCodeParagraph(session, KeyTests.User(), list, "New text");
+				CnCodeParagraph p = CnCodeParagraphManager.InsertUniqueCodeParagraph(session, TestDb.User(), list, "New text");
 				Assert.Equal("U00042", p.CodeValue);
 				Assert.Equal(TestDb.Scalar("select SITEID from SCSITEINFO") + "500", p.KeyVal.Substring(6, 5));
 				Assert.Equal(p.KeyVal, Stored("KEYVAL", list, "U00042"));
@@ -84,8 +84,8 @@ namespace GALRENO.CentralServices.Tests
 				Assert.NotNull(Stored("UPDATEDATE", list, "U00042"));
 				Assert.Equal(42m, TestDb.Scalar("select CNTRVALUE from CNCOUNTER where CNTRNAME = @p0", list));
 
-				Assert.Equal("paragraphListName", Assert.Throws<ArgumentNullException>(() => CnCodeParagraphManager.InsertUniqueCodeParagraph(session, KeyTests.User(), "", "x")).ParamName);
-				Assert.Equal("session", Assert.Throws<ArgumentNullException>(() => CnCodeParagraphManager.InsertUniqueCodeParagraph(null, KeyTests.User(), list, "x")).ParamName);
+				Assert.Equal("paragraphListName", Assert.Throws<ArgumentNullException>(() => CnCodeParagraphManager.InsertUniqueCodeParagraph(session, TestDb.User(), "", "x")).ParamName);
+				Assert.Equal("session", Assert.Throws<ArgumentNullException>(() => CnCodeParagraphManager.InsertUniqueCodeParagraph(null, TestDb.User(), list, "x")).ParamName);
 				Assert.Equal("user", Assert.Throws<ArgumentNullException>(() => CnCodeParagraphManager.InsertUniqueCodeParagraph(session, null, list, "x")).ParamName);
 			}
 		}
@@ -98,11 +98,11 @@ namespace GALRENO.CentralServices.Tests
 			SetCounter(counter2, 10);
 			using (var session = TestDb.Session())
 			{
-				Assert.Equal("U00042", CnCodeParagraphManager.CreateParagraphCode(session, KeyTests.User(), list, "One", counter));
+				Assert.Equal("U00042", CnCodeParagraphManager.CreateParagraphCode(session, TestDb.User(), list, "One", counter));
 				Assert.Equal(43m, TestDb.Scalar("select CNTRVALUE from CNCOUNTER where CNTRNAME = @p0", counter));
-				Assert.Equal("U00007", CnCodeParagraphManager.CreateParagraphCode(session, KeyTests.User(), list, "Seven", counter, 7));
+				Assert.Equal("U00007", CnCodeParagraphManager.CreateParagraphCode(session, TestDb.User(), list, "Seven", counter, 7));
 				Assert.Equal(43m, TestDb.Scalar("select CNTRVALUE from CNCOUNTER where CNTRNAME = @p0", counter));
-				Assert.Equal("U00011", CnCodeParagraphManager.CreateParagraphCodes(session, KeyTests.User(), list, "Eleven", counter2, 5));
+				Assert.Equal("U00011", CnCodeParagraphManager.CreateParagraphCodes(session, TestDb.User(), list, "Eleven", counter2, 5));
 				Assert.Equal(15m, TestDb.Scalar("select CNTRVALUE from CNCOUNTER where CNTRNAME = @p0", counter2));
 
 				Assert.Equal("One", CnCodeParagraphManager.GetCnCodeParagraph(session, list, "U00042").ParagraphText);

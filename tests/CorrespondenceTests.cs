@@ -12,13 +12,6 @@ namespace GALRENO.CentralServices.Tests
 {
 	public class CorrespondenceTests
 	{
-		/// <summary>A user for technical keys; the database gets a site row when it has none.</summary>
-		internal static UniformUser User()
-		{
-			TestDb.Exec("insert into SCSITEINFO (SITEID, SITENAME) select 'T1', 'Test site' where not exists (select 1 from SCSITEINFO)");
-			return new UniformUser { UserNum = 5, Name = "TESTER" };
-		}
-
 		static Correspondence Letter(string caseKey, string subject)
 		{
 			return new Correspondence { ModuleCode = "PL", ModuleKeyValue = caseKey, Subject = subject, DateReceived = new DateTime(2026, 3, 4) };
@@ -35,7 +28,7 @@ namespace GALRENO.CentralServices.Tests
 			string caseKey = TestDb.Unique("C");
 			using (var session = TestDb.Session())
 			{
-				var manager = new CorrespondenceManager(session, new AuthenticationCredentials(User(), TestDb.Alias));
+				var manager = new CorrespondenceManager(session, new AuthenticationCredentials(TestDb.User(), TestDb.Alias));
 				Correspondence letter = Letter(caseKey, "Site visit");
 				manager.CreateCorrespondenceRecord(letter);
 				Assert.Equal(13, letter.KeyValue.Length);
@@ -75,7 +68,7 @@ namespace GALRENO.CentralServices.Tests
 		{
 			using (var session = TestDb.Session())
 			{
-				var manager = new CorrespondenceManager(session, new AuthenticationCredentials(User(), TestDb.Alias));
+				var manager = new CorrespondenceManager(session, new AuthenticationCredentials(TestDb.User(), TestDb.Alias));
 				Correspondence letter = Letter(TestDb.Unique("C"), "Draft");
 				manager.CreateCorrespondenceRecord(letter);
 				letter.Subject = "Final";
@@ -95,7 +88,7 @@ namespace GALRENO.CentralServices.Tests
 			string caseKey = TestDb.Unique("C");
 			using (var session = TestDb.Session())
 			{
-				var manager = new CorrespondenceManager(session, new AuthenticationCredentials(User(), TestDb.Alias));
+				var manager = new CorrespondenceManager(session, new AuthenticationCredentials(TestDb.User(), TestDb.Alias));
 				manager.CreateCorrespondenceRecords(new[] { Letter(caseKey, "First"), Letter(caseKey, "Second") });
 				Correspondence[] stored = manager.GetCaseCorrespondence(caseKey);
 				Assert.Equal(new[] { "First", "Second" }, stored.Select(c => c.Subject).OrderBy(s => s).ToArray());

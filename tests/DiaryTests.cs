@@ -48,7 +48,7 @@ namespace GALRENO.CentralServices.Tests
 			string caseNo = TestDb.Unique("C");
 			var diarised = new Diarised { CaseNo = caseNo, Items = new[] { Item(caseNo, TestDb.Unique("M"), "a"), Item(caseNo, TestDb.Unique("M"), "b") } };
 			using (var session = TestDb.Session())
-				DiaryManager.GenerateDiaryItemsForNewDomainObject(diarised, session, CorrespondenceTests.User());
+				DiaryManager.GenerateDiaryItemsForNewDomainObject(diarised, session, TestDb.User());
 			Assert.Equal(new[] { "a", "b" }, Comments("MDKEYVAL", caseNo));
 			foreach (CNDiaryItem item in diarised.Items)
 				Assert.Equal(item.Comments, (string)TestDb.Scalar("select COMMENTS from CNDIARYREC where KEYVAL = @p0", item.KeyVal));
@@ -65,7 +65,7 @@ namespace GALRENO.CentralServices.Tests
 			foreach (string key in new[] { kept, gone, users, added })
 				diarised.Keys[key + "-officer"] = key;
 			using (var session = TestDb.Session())
-				DiaryManager.ConsolidateDiaryItemsWithDataBase(diarised, session, CorrespondenceTests.User());
+				DiaryManager.ConsolidateDiaryItemsWithDataBase(diarised, session, TestDb.User());
 			Assert.Equal(new[] { "new" }, Comments("KEYVAL", keptKey));
 			Assert.Equal(new[] { "added" }, Comments("MDKEYVAL2", added));
 			Assert.Empty(Comments("KEYVAL", goneKey));
@@ -75,7 +75,7 @@ namespace GALRENO.CentralServices.Tests
 			var again = new Diarised { CaseNo = caseNo, Items = new[] { Item(caseNo, users, "system's") } };
 			again.Keys["JOE"] = users;
 			using (var session = TestDb.Session())
-				DiaryManager.ConsolidateDiaryItemsWithDataBase(again, session, CorrespondenceTests.User());
+				DiaryManager.ConsolidateDiaryItemsWithDataBase(again, session, TestDb.User());
 			Assert.Equal(new[] { "system's", "user's" }, Comments("MDKEYVAL2", users));
 		}
 

@@ -32,13 +32,6 @@ namespace GALRENO.CentralServices.Tests
 
 	public class KeyTests
 	{
-		/// <summary>A user for key generation; the site it needs is the database's SCSITEINFO row (one is added when there is none).</summary>
-		internal static UniformUser User()
-		{
-			TestDb.Exec("insert into SCSITEINFO (SITEID, SITENAME) select 'T1', 'Test site' where not exists (select 1 from SCSITEINFO)");
-			return new UniformUser { UserNum = 5, Name = "TESTER" };
-		}
-
 		internal static void Tables()
 		{
 			TestDb.Exec("create table if not exists TKCASE (KEYVAL varchar(13), REFVAL varchar(20), SEQNO numeric, CASETYPE varchar(10), CHILDCNT numeric);"
@@ -67,7 +60,7 @@ namespace GALRENO.CentralServices.Tests
 			if (a.Substring(0, 6) == b.Substring(0, 6))
 				Assert.Equal(Base36(a.Substring(11)) + 1, Base36(b.Substring(11)));
 
-			UniformUser user = User();
+			UniformUser user = TestDb.User();
 			using (var session = TestDb.Session())
 			{
 				Assert.Equal(TestDb.Scalar("select SITEID from SCSITEINFO") + "500", TechnicalKeyGenerator.GenerateTechnicalKeyValue(user, session).Substring(6, 5));
@@ -82,7 +75,7 @@ namespace GALRENO.CentralServices.Tests
 			string caseType = ReferenceValueTests.NewCaseType("PK^5C", TestDb.Unique("C"), 41), other = TestDb.Unique("K");
 			TestDb.Exec("insert into TKCASE (KEYVAL, CHILDCNT) values (@p0, 4)", other);
 			TestDb.Exec("insert into TKNOTE (CASEKEY, NOTENO) values (@p0, 7)", other);
-			UniformUser user = User();
+			UniformUser user = TestDb.User();
 			var c = new PkCase { CaseType = caseType };
 			PkLine[] lines;
 			PkNote[] notes;
@@ -117,7 +110,7 @@ namespace GALRENO.CentralServices.Tests
 		{
 			Tables();
 			string counter = TestDb.Unique("C"), caseType = ReferenceValueTests.NewCaseType("PO^5C", counter, 0);
-			UniformUser user = User();
+			UniformUser user = TestDb.User();
 			var c = new PkCase { KeyVal = "MINE", RefVal = "", CaseType = caseType, SeqNo = -1 };
 			using (var session = TestDb.Session())
 			{

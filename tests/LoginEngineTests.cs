@@ -33,7 +33,7 @@ namespace GALRENO.CentralServices.Tests
 		[Fact]
 		public void LoginCheckingLicencesIsRefusedBySiteLicence()
 		{
-			ScData.EnsureSite();
+			TestDb.EnsureSite();
 			string name = ScData.NewUser("pw");
 			using (var engine = new LoginEngine(TestDb.Alias))
 			{
@@ -75,7 +75,7 @@ namespace GALRENO.CentralServices.Tests
 		[Fact]
 		public void LogoutOfAMatchingLoginDeletesItAndLogsTheLogoutType()
 		{
-			ScData.EnsureSite();
+			TestDb.EnsureSite();
 			string name = ScData.NewUser("pw");
 			var types = new[] { LogoutLogType.UserLogout, LogoutLogType.SessionExpired, LogoutLogType.SystemFailure, LogoutLogType.TerminatedByAdmin };
 			using (var engine = new LoginEngine(TestDb.Alias))

@@ -11,12 +11,6 @@ namespace GALRENO.CentralServices.Tests
 	/// <summary>Site, module and user rows for the SC tests.</summary>
 	static class ScData
 	{
-		/// <summary>The site row is shared by every test of the database: inserted when there is none, never deleted.</summary>
-		public static void EnsureSite()
-		{
-			TestDb.Exec("insert into SCSITEINFO (SITEID, SITENAME) select 'T1', 'Test site' where not exists (select 1 from SCSITEINFO)");
-		}
-
 		/// <summary>The stored form of a password, as LoginEngine derives it through UniCrypto.</summary>
 		public static string Stored(string password)
 		{
@@ -52,7 +46,7 @@ namespace GALRENO.CentralServices.Tests
 		[Fact]
 		public void SiteInfoIsReadOnceWithItsPreferencesOrDefaults()
 		{
-			ScData.EnsureSite();
+			TestDb.EnsureSite();
 			using (var session = TestDb.Session())
 			{
 				SiteInfoCache.RemoveSiteInfoFromCache(session.DatabaseID);

@@ -49,6 +49,19 @@ namespace GALRENO.CentralServices.Tests
 			return new GALRENO.Persistence.PersistenceSession(Alias);
 		}
 
+		/// <summary>The site row is shared by every test of the database: inserted when there is none, never deleted.</summary>
+		public static void EnsureSite()
+		{
+			TestDb.Exec("insert into SCSITEINFO (SITEID, SITENAME) select 'T1', 'Test site' where not exists (select 1 from SCSITEINFO)");
+		}
+
+		/// <summary>A user for technical keys, with the site row they need.</summary>
+		public static GALRENO.CentralServices.SC.UniformUser User()
+		{
+			EnsureSite();
+			return new GALRENO.CentralServices.SC.UniformUser { UserNum = 5, Name = "TESTER" };
+		}
+
 		static readonly string run = Guid.NewGuid().ToString("N").Substring(0, 4).ToUpperInvariant();
 		static int counter;
 
