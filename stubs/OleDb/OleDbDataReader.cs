@@ -21,8 +21,8 @@ namespace System.Data.OleDb
 		public int GetValues(object[] values) { return m_reader.GetValues(values); }
 		public bool IsDBNull(int i) { return m_reader.IsDBNull(i); }
 		public decimal GetDecimal(int i) { return m_reader.GetDecimal(i); }
-		public string GetName(int i) { return m_reader.GetName(i); }
-		public bool IsClosed { get { return m_reader.IsClosed; } }
+		string IDataRecord.GetName(int i) { return m_reader.GetName(i); }
+		bool IDataReader.IsClosed { get { return m_reader.IsClosed; } }
 
 		/// <summary>Closing the reader closes the connection it was opened on.</summary>
 		public void Close()
