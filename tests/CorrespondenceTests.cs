@@ -30,9 +30,11 @@ namespace GALRENO.CentralServices.Tests
 			{
 				var manager = new CorrespondenceManager(session, new AuthenticationCredentials(TestDb.User(), TestDb.Alias));
 				Correspondence letter = Letter(caseKey, "Site visit");
+				letter.DocumentFile = @"C:\letters\c13-1.doc";
 				manager.CreateCorrespondenceRecord(letter);
 				Assert.Equal(13, letter.KeyValue.Length);
 				Assert.Equal("Site visit", StoredSubject(letter.KeyValue));
+				Assert.Equal(@"C:\\letters\\c13-1.doc", TestDb.Scalar("select DOCUMENTFILE from CNCORRES where KEYVAL = @p0", letter.KeyValue));
 
 				Correspondence found = manager.GetCaseCorrespondence(caseKey).Single();
 				Assert.Equal(letter.KeyValue, found.KeyValue);
@@ -72,8 +74,10 @@ namespace GALRENO.CentralServices.Tests
 				Correspondence letter = Letter(TestDb.Unique("C"), "Draft");
 				manager.CreateCorrespondenceRecord(letter);
 				letter.Subject = "Final";
+				letter.DocumentFile = @"D:\x.doc";
 				manager.UpdateCorrespondenceRecord(letter);
 				Assert.Equal("Final", StoredSubject(letter.KeyValue));
+				Assert.Equal(@"D:\\x.doc", TestDb.Scalar("select DOCUMENTFILE from CNCORRES where KEYVAL = @p0", letter.KeyValue));
 
 				Correspondence missing = Letter(TestDb.Unique("C"), "Missing");
 				missing.KeyValue = TestDb.Unique("K");

@@ -53,6 +53,7 @@ namespace GALRENO.CentralServices.Tests
 				Assert.Equal("a2", m.GetValue(1, 0));
 				Assert.Null(m.GetValue(1, "B"));
 				Assert.Throws<UniformException>(() => m.GetValue(0, "C"));
+				Assert.Throws<ArgumentException>(() => m.GetValue(2, "A"));
 
 				Assert.Equal("ANY", InitialValuesGenerator.GetMatchedValueSet(session, set, "k1").Key.Value);
 				MatchedValueSet any = InitialValuesGenerator.GetMatchedValueSet(session, set, null);

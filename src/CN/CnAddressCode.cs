@@ -189,7 +189,7 @@ namespace GALRENO.CentralServices.CN
 			}
 
 			// update through standard procedures
-			StringUtils.ForceStringLength(mFullName, 60); // field length = 60
+			mFullName = StringUtils.ForceStringLength(mFullName, 60); // field length = 60
 		}
 		#endregion Private Methods
 	}

@@ -22,11 +22,11 @@ namespace GALRENO.CentralServices.CN
 		/// </summary>
 		public CnNameCase GetCnNameCaseFromListByUpperCaseWord(string strUpperCaseWord)
 		{
-			string strUpperCaseWordUpper = strUpperCaseWord.ToUpper();
 			if (strUpperCaseWord == null)
 			{
 				throw new ArgumentNullException("strUpperCaseWord");
 			}
+			string strUpperCaseWordUpper = strUpperCaseWord.ToUpper();
 			CnNameCase objFoundName = null;
 			
 			foreach (CnNameCase objName in this)

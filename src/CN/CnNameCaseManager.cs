@@ -42,19 +42,6 @@ namespace GALRENO.CentralServices.CN
 			//
 			//convert everything to UpperCase first so we have a consistant string
 			inputString = inputString.ToUpper();
-			//Get the name case list as a static variable
-			mNameCaseList = CnNameCaseManager.GetCnNameCaseList(theSession);
-			//Go through the list - the upper case word will be in Upper Case
-			//and the actual word will be the string with correct case
-			foreach (CnNameCase objName in mNameCaseList)
-			{
-				//Only do the replace if both values are not null.
-				if (objName.UpperCaseWord != null && objName.ActualWord != null)
-				{
-					//do the replacement
-					inputString.Replace(objName.UpperCaseWord, objName.ActualWord);
-				}
-            }
 
 			//Convert to title case
 			inputString = inputString.ToLower();
@@ -66,7 +53,7 @@ namespace GALRENO.CentralServices.CN
 			TextInfo myTI = ci.TextInfo;
 
 			//Capitalise each string within the enhanced address
-			string[] enhancedAddressSections = inputString.Split(new Char[] {'\r','\n'});
+			string[] enhancedAddressSections = inputString.Split(new string[] {"\r\n", "\r", "\n"}, StringSplitOptions.None);
 
 			string replacementString = "";
 
@@ -93,6 +80,19 @@ namespace GALRENO.CentralServices.CN
 			inputString = replacementString;
 			// Trim removes the final CR LF along with any outer spaces.
 			inputString = inputString.Trim();  //We need to remove trailing spaces
+			//Get the name case list as a static variable
+			mNameCaseList = CnNameCaseManager.GetCnNameCaseList(theSession);
+			//Go through the list - the upper case word will be in Upper Case
+			//and the actual word will be the string with correct case
+			foreach (CnNameCase objName in mNameCaseList)
+			{
+				//Only do the replace if both values are not null.
+				if (objName.UpperCaseWord != null && objName.ActualWord != null)
+				{
+					//do the replacement
+					inputString = Regex.Replace(inputString, Regex.Escape(objName.UpperCaseWord), m => objName.ActualWord, RegexOptions.IgnoreCase);
+				}
+            }
 
 			return inputString;
 		}

@@ -128,7 +128,7 @@ namespace GALRENO.CentralServices.CN
 				Name += m_strSurname;
 			}
 			
-			StringUtils.ForceStringLength(Name, 60);
+			Name = StringUtils.ForceStringLength(Name, 60);
 		}
 	}
 }

@@ -167,7 +167,7 @@ namespace GALRENO.CentralServices.CN
 			//but it is certainly true of C-ISAM on UNIX. Mainframe seems to escape the escape. The only sane behaviour
 			//we can choose to emulate is to be consistent with the way they've done it in the past
 			if (!StringUtils.StringIsNullOrEmpty(correspondence.DocumentFile))
-				SqlFormatter.EscapeBackSlash(correspondence.DocumentFile);
+				correspondence.DocumentFile = SqlFormatter.EscapeBackSlash(correspondence.DocumentFile);
 			
 			try
 			{
@@ -249,7 +249,7 @@ namespace GALRENO.CentralServices.CN
 
 			if (!StringUtils.StringIsNullOrEmpty(correspondence.DocumentFile))
 			{
-				SqlFormatter.EscapeBackSlash(correspondence.DocumentFile);
+				correspondence.DocumentFile = SqlFormatter.EscapeBackSlash(correspondence.DocumentFile);
 			}
 
 			try

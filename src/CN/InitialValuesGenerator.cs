@@ -208,7 +208,7 @@ namespace GALRENO.CentralServices.CN
             if (iRepeatIndex < 0)
                 throw new ArgumentException("Repeat index must be greater than or equal to zero.",
                     "iRepeatIndex");
-            if (iRepeatIndex > RepeatCount)
+            if (iRepeatIndex >= RepeatCount)
                 throw new ArgumentException("Repeat index cannot be greater than the number of"
                     + " repeating value lists in the key.", "iRepeatIndex");
             // This throws UniformException when the set has no names or strName is not among them.
