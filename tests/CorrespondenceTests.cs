@@ -17,9 +17,9 @@ namespace GALRENO.CentralServices.Tests
 			return new Correspondence { ModuleCode = "PL", ModuleKeyValue = caseKey, Subject = subject, DateReceived = new DateTime(2026, 3, 4) };
 		}
 
-		static string StoredSubject(string key)
+		static string Stored(string column, string key)
 		{
-			return (string)TestDb.Scalar("select SUBJECT from CNCORRES where KEYVAL = @p0", key);
+			return (string)TestDb.Scalar("select " + column + " from CNCORRES where KEYVAL = @p0", key);
 		}
 
 		[Fact]
@@ -33,8 +33,8 @@ namespace GALRENO.CentralServices.Tests
 				letter.DocumentFile = @"C:\letters\c13-1.doc";
 				manager.CreateCorrespondenceRecord(letter);
 				Assert.Equal(13, letter.KeyValue.Length);
-				Assert.Equal("Site visit", StoredSubject(letter.KeyValue));
-				Assert.Equal(@"C:\\letters\\c13-1.doc", TestDb.Scalar("select DOCUMENTFILE from CNCORRES where KEYVAL = @p0", letter.KeyValue));
+				Assert.Equal("Site visit", Stored("SUBJECT", letter.KeyValue));
+				Assert.Equal(@"C:\\letters\\c13-1.doc", Stored("DOCUMENTFILE", letter.KeyValue));
 
 				Correspondence found = manager.GetCaseCorrespondence(caseKey).Single();
 				Assert.Equal(letter.KeyValue, found.KeyValue);
@@ -53,7 +53,7 @@ namespace GALRENO.CentralServices.Tests
 				Correspondence keyed = Letter(TestDb.Unique("C"), "Keyed");
 				keyed.KeyValue = key;
 				new CorrespondenceManager(session).CreateCorrespondenceRecord(keyed);
-				Assert.Equal("Keyed", StoredSubject(key));
+				Assert.Equal("Keyed", Stored("SUBJECT", key));
 			}
 			// No session: a database call would fail with another exception.
 			var noDatabase = new CorrespondenceManager((PersistenceSession)null);
@@ -76,13 +76,13 @@ namespace GALRENO.CentralServices.Tests
 				letter.Subject = "Final";
 				letter.DocumentFile = @"D:\x.doc";
 				manager.UpdateCorrespondenceRecord(letter);
-				Assert.Equal("Final", StoredSubject(letter.KeyValue));
-				Assert.Equal(@"D:\\x.doc", TestDb.Scalar("select DOCUMENTFILE from CNCORRES where KEYVAL = @p0", letter.KeyValue));
+				Assert.Equal("Final", Stored("SUBJECT", letter.KeyValue));
+				Assert.Equal(@"D:\\x.doc", Stored("DOCUMENTFILE", letter.KeyValue));
 
 				Correspondence missing = Letter(TestDb.Unique("C"), "Missing");
 				missing.KeyValue = TestDb.Unique("K");
 				Assert.Throws<UniformException>(() => manager.UpdateCorrespondenceRecord(missing));
-				Assert.Null(StoredSubject(missing.KeyValue));
+				Assert.Null(Stored("SUBJECT", missing.KeyValue));
 			}
 		}
 
