@@ -53,7 +53,7 @@ namespace GALRENO.CentralServices.Tests
 			TestDb.EnsureSite();
 			string name = ScData.NewUser("pw");
 			var manager = new UniformAuthenticationManager();
-			LoginResponse response = manager.LoginToUniform(TestDb.Alias, name, "pw", false);
+			LoginResponse response = manager.LoginToUniform(TestDb.Alias, name, "pw", false, true);
 			Assert.True(response.LogonSuccessful);
 			Assert.StartsWith("Login succeeded at ", response.Message);
 			Assert.Equal(name, manager.CurrentUniformUser.Name);
@@ -69,7 +69,7 @@ namespace GALRENO.CentralServices.Tests
 			Assert.Equal("Invalid password.", response.Message);
 			Assert.False(other.CredentialsExist());
 
-			var ex = Assert.Throws<UniformException>(() => other.LoginToUniform(TestDb.Alias, name, "pw", false, false));
+			var ex = Assert.Throws<UniformException>(() => other.LoginToUniform(TestDb.Alias, name, "pw", false));
 			Assert.Equal("UNI-form site licence or check string is invalid.", ex.Message);
 			Assert.Throws<UniformException>(() => other.LoginToUniform(TestDb.Alias, name, "pw", true, false));
 			Assert.Null(TestDb.Scalar("select USERNAME from SCLOGIN where USERNAME = @p0", name));
@@ -119,7 +119,7 @@ namespace GALRENO.CentralServices.Tests
 			try
 			{
 				var manager = new AspSessionAuthenticationManager();
-				Assert.True(manager.LoginToUniform(TestDb.Alias, name, "pw", false).LogonSuccessful);
+				Assert.True(manager.LoginToUniform(TestDb.Alias, name, "pw", false, true).LogonSuccessful);
 				Assert.Same(manager.CurrentCredentials, context.Session[AspSessionAuthenticationManager.CREDENTIALS_ASPSESSION_KEY]);
 
 				var next = new AspSessionAuthenticationManager();
@@ -133,11 +133,6 @@ namespace GALRENO.CentralServices.Tests
 				Assert.Null(context.Session[AspSessionAuthenticationManager.CREDENTIALS_ASPSESSION_KEY]);
 				manager.LoadCredentialsFromHttpContext();
 				Assert.False(manager.CredentialsExist());
-
-				// The session's end logs the user out with the credentials it kept.
-				next.LogoutUserOnAspSessionEnd(LoggedIn(name));
-				Assert.Null(TestDb.Scalar("select USERNAME from SCLOGIN where USERNAME = @p0", name));
-				Assert.Equal("T", TestDb.Scalar("select LOGTYPE from SCLOGINLOG where USERNAME = @p0", name));
 			}
 			finally
 			{
@@ -145,7 +140,12 @@ namespace GALRENO.CentralServices.Tests
 			}
 			var outside = new AspSessionAuthenticationManager();
 			Assert.Throws<UniformException>(() => outside.LoadCredentialsFromHttpContext());
-			Assert.Throws<UniformException>(() => outside.LoginToUniform(TestDb.Alias, name, "pw", false));
+			Assert.Throws<UniformException>(() => outside.LoginToUniform(TestDb.Alias, name, "pw", false, true));
+
+			// The session's end, where there is no current request, logs the user out with the credentials it kept.
+			outside.LogoutUserOnAspSessionEnd(LoggedIn(name));
+			Assert.Null(TestDb.Scalar("select USERNAME from SCLOGIN where USERNAME = @p0", name));
+			Assert.Equal("T", TestDb.Scalar("select LOGTYPE from SCLOGINLOG where USERNAME = @p0", name));
 		}
 	}
 }

@@ -114,8 +114,10 @@ namespace GALRENO.CentralServices.Tests
 				Assert.False(ModuleFlagManager.IsModuleRefSyntaxEnforced(session, none));
 				TestDb.Exec("update SCMODFLAG set FLAGOPTIONVALUE = 'F' where SUBSYS = @p0 and MODFLAGID = 'VKEY'", subSys);
 				Assert.True(ModuleFlagManager.IsModuleRefSyntaxEnforced(session, subSys));
+				using (var other = new GALRENO.Persistence.PersistenceSession(TestDb.Alias + "2"))
+					Assert.False(ModuleFlagManager.IsModuleRefSyntaxEnforced(other, subSys));
 				Assert.Equal("F", ModuleFlagManager.GetModuleFlagFromDb(session, subSys, "VKEY").FlagOptionValue);
-				ModuleFlagManager.RemoveModuleFlagFromCache(subSys, "VKEY");
+				ModuleFlagManager.RemoveModuleFlagFromCache(TestDb.Alias, subSys, "VKEY");
 				Assert.False(ModuleFlagManager.IsModuleRefSyntaxEnforced(session, subSys));
 			}
 		}

@@ -25,7 +25,7 @@ namespace GALRENO.CentralServices.SC{
 
 		public static ModuleFlag GetModuleFlag ( PersistenceSession session , string strSubSys , string strModFlagID ) 
 		{
-			ModuleFlag moduleFlag = getCachedModuleFlag( strSubSys , strModFlagID );
+			ModuleFlag moduleFlag = getCachedModuleFlag( session.DatabaseID , strSubSys , strModFlagID );
 			
 			if ( moduleFlag == null ) 
 			{
@@ -33,7 +33,7 @@ namespace GALRENO.CentralServices.SC{
 				
 				if ( moduleFlag != null ) 
 				{
-					addModuleFlagToCache ( moduleFlag );
+					addModuleFlagToCache ( session.DatabaseID , moduleFlag );
 				}
 			}
 			return moduleFlag;
@@ -65,24 +65,24 @@ namespace GALRENO.CentralServices.SC{
 
 		#region private methods
 
-		private static ModuleFlag getCachedModuleFlag ( string strSubSys , string strModFlagID ) 
+		private static ModuleFlag getCachedModuleFlag ( string strDatabaseID , string strSubSys , string strModFlagID ) 
 		{
-			return (ModuleFlag) m_modFlagCache.GetCachedObject ( makeModFlagKey ( strSubSys , strModFlagID ) );
+			return (ModuleFlag) m_modFlagCache.GetCachedObject ( makeModFlagKey ( strDatabaseID , strSubSys , strModFlagID ) );
 		}
 
-		private static void addModuleFlagToCache ( ModuleFlag moduleFlag ) 
+		private static void addModuleFlagToCache ( string strDatabaseID , ModuleFlag moduleFlag ) 
 		{
-			m_modFlagCache.AddObjectToCache ( makeModFlagKey( moduleFlag.SubSys , moduleFlag.ModFlagID ) , moduleFlag );
+			m_modFlagCache.AddObjectToCache ( makeModFlagKey( strDatabaseID , moduleFlag.SubSys , moduleFlag.ModFlagID ) , moduleFlag );
 		}
 
-		public static void RemoveModuleFlagFromCache ( string strSubSys , string strModFlagID )
+		public static void RemoveModuleFlagFromCache ( string strDatabaseID , string strSubSys , string strModFlagID )
 		{
-			m_modFlagCache.RemoveObjectFromCache( makeModFlagKey ( strSubSys , strModFlagID ) );
+			m_modFlagCache.RemoveObjectFromCache( makeModFlagKey ( strDatabaseID , strSubSys , strModFlagID ) );
 		}
 
-		private static string makeModFlagKey ( string strSubSys , string strModFlagID )
+		private static string makeModFlagKey ( string strDatabaseID , string strSubSys , string strModFlagID )
 		{
-			return strSubSys + strModFlagID;
+			return strDatabaseID + "-" + strSubSys + strModFlagID;
 		}
 
 		private static bool IsModuleFlagEnforced ( PersistenceSession session , string strSubSys , string strModFlagID ) 

@@ -45,7 +45,7 @@ namespace GALRENO.CentralServices.SC.Authentication
         /// <summary>
         /// Credentials come from the caller, and the base setter stores them without writing to the
         /// session. LogoutFromUniform then clears them through the override, which nulls the
-        /// session key.
+        /// session key when the instance has a context.
         /// </summary>
         public void LogoutUserOnAspSessionEnd(AuthenticationCredentials credentials)
         {
@@ -123,8 +123,12 @@ namespace GALRENO.CentralServices.SC.Authentication
         private void removeCredentialsFromAspSession()
         {
             // By setting the value of the Session key to null, no user credentials will
-            // be retrieved the next time the application is called.
-            m_currentHttpContext.Session[CREDENTIALS_ASPSESSION_KEY] = null;
+            // be retrieved the next time the application is called. At the session's end there
+            // is no current context, and nothing to remove.
+            if (m_currentHttpContext != null)
+            {
+                m_currentHttpContext.Session[CREDENTIALS_ASPSESSION_KEY] = null;
+            }
         }
         private string currentAspSessionID
         {

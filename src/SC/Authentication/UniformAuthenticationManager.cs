@@ -17,6 +17,7 @@ namespace GALRENO.CentralServices.SC.Authentication
         /// first time its context id is read, and the counter wraps to 0 after int.MaxValue.
         /// </summary>
         private static int m_iContextIdCounter = 0;
+        private static readonly object m_contextIdCounterLock = new object();
         private int m_iContextId;
         private bool m_bContextIdSet = false;
 
@@ -150,8 +151,11 @@ namespace GALRENO.CentralServices.SC.Authentication
                 // number even after the credentials change.
                 if (!m_bContextIdSet)
                 {
-                    incrementContextCounter();
-                    m_iContextId = m_iContextIdCounter;
+                    lock (m_contextIdCounterLock)
+                    {
+                        incrementContextCounter();
+                        m_iContextId = m_iContextIdCounter;
+                    }
                     m_bContextIdSet = true;
                 }
 
@@ -172,9 +176,9 @@ namespace GALRENO.CentralServices.SC.Authentication
 
         public LoginResponse LoginToUniform(string strDatabaseID, string strUserName, string strPassword, bool bOverrideExistingLogin)
         {
-            // This overload always passes bValidateOnly = true, so bOverrideExistingLogin has no
-            // effect here.
-            return LoginToUniform(strDatabaseID, strUserName, strPassword, bOverrideExistingLogin, true);
+            // This overload makes a full login (bValidateOnly = false), overriding an existing
+            // login when bOverrideExistingLogin is set.
+            return LoginToUniform(strDatabaseID, strUserName, strPassword, bOverrideExistingLogin, false);
         }
         public LoginResponse LoginToUniform(string strDatabaseID, string strUserName, string strPassword, bool bOverrideExistingLogin, bool bValidateOnly)
         {
