@@ -61,8 +61,10 @@ namespace GALRENO.CentralServices
 					strWhereClause = strWhereClause + " AND " + m.ParentKeyColumn + "=" + columnVal;
 				}
 			}
+			// FOR UPDATE locks the parent row until the transaction ends, so another session
+			// waits here and then reads the count written by this one.
 			string strCommand = "SELECT " + pkeyDef.ParentCountColumnName + " FROM " 
-				+ pkeyDef.ParentTable + strWhereClause;
+				+ pkeyDef.ParentTable + strWhereClause + " FOR UPDATE";
 			object countResult	= OleDbHelper.ExecuteScalar(session.Transaction, CommandType.Text, strCommand);
 			// A stored count of 4 gives 5, and 5 is written back. A NULL count starts at 1.
 			if (countResult != System.DBNull.Value)

@@ -545,7 +545,7 @@ namespace GALRENO.CentralServices
                 case "h":	//Hours
                     return "hour";
                 case "xw":  //Work days
-                    return "w/week";
+                    return "w/day";
                 case "d":   //Calendar days
                     return "day";
                 case "ww":  //Calendar weeks.

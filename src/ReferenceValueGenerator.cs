@@ -381,9 +381,10 @@ namespace GALRENO.CentralServices
                                 strPrev = null;
                             }
 
-                            // Any other character clears the width, so width digits must sit
-                            // directly between the hat and the letter.
+                            // Any other character clears the width and the hat, so width digits
+                            // must sit directly between the hat and the letter.
                             strNumberVal = null;
+                            strPrev = null;
                         }
                     }
                 }

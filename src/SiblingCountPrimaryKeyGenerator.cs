@@ -79,9 +79,8 @@ namespace GALRENO.CentralServices
             string strAutoGenPKeyWhereClause = " WHERE ";
             foreach(MemberToColumnMap m in sibPKeys)
             {
-                // Every other primary-key column becomes a filter. Matching is by substring, so a
-                // key column whose name appears within CountColumnName is also left out.
-                if (pkeyDef.CountColumnName.IndexOf(m.ColumnName) < 0)
+                // Every other primary-key column becomes a filter.
+                if (pkeyDef.CountColumnName != m.ColumnName)
                 {
                     strWhereClausePart = ValueMapper.ObjectValueToSqlFormattedString(domainObject, m);
                     

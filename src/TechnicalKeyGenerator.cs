@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using GALRENO.Persistence;
 using GALRENO.UniformAppServices;
 using GALRENO.DataAccess;
@@ -15,10 +16,10 @@ namespace GALRENO.CentralServices
         #region Class Static Fields
 
         /// <summary>
-        /// Shared by both overloads in the process. Holds the stem and suffix counter of the last
-        /// key so that keys made within the same second differ.
+        /// Shared by both overloads in the process. Holds the seconds part and suffix counter of
+        /// the last key so that keys made within the same second differ, whoever makes them.
         /// </summary>
-        private static string m_strLastKeyValStem = null;
+        private static string m_strLastKeyValSeconds = null;
         private static int m_iLastKeyValCounter = 0;
 
         #endregion Internal Static Fields
@@ -42,6 +43,7 @@ namespace GALRENO.CentralServices
         /// Generates a new UNI-form technical key value.
         /// </summary>
         /// <returns></returns>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static string GenerateTechnicalKeyValue(SC.UniformUser user, PersistenceSession session)
         {
             if (user == null)
@@ -64,15 +66,16 @@ namespace GALRENO.CentralServices
             // we will loop until we get a valid key
             string strValidKey;  
             string strStem;
+            string strSecondsSinceEpochBase36;
             
             // convert the user number of this user to base 36
             // pad it out to three spaces with 0's if required
             string strUserNumBase36 = ConvertIntToBase36(iUserNum);
-            // Zeros are appended on the right, e.g. user number 5 gives "500". Numbers needing
+            // Zeros are put on the left, e.g. user number 5 gives "005". Numbers needing
             // more than three base-36 digits make the key longer.
             if (strUserNumBase36.Length < 3)
             {
-                strUserNumBase36 = strUserNumBase36.PadRight(3, '0');
+                strUserNumBase36 = strUserNumBase36.PadLeft(3, '0');
             }
 
             int i;
@@ -85,7 +88,7 @@ namespace GALRENO.CentralServices
                 long lngUnixTime = GetUnixTime();
 
                 // convert unix time value to string and convert to base 36
-                string strSecondsSinceEpochBase36 = ConvertLongToBase36(lngUnixTime);
+                strSecondsSinceEpochBase36 = ConvertLongToBase36(lngUnixTime);
                
                 // Key Stem consists of:    secondsSinceEpochBase36 + siteid + usernum
                 // remember the two I digits are handled inside the loop 
@@ -101,7 +104,7 @@ namespace GALRENO.CentralServices
                 {
                 
                     // if It is not the same as the last time we generated a key we need a new time stamp
-                    if (strStem != m_strLastKeyValStem)
+                    if (strSecondsSinceEpochBase36 != m_strLastKeyValSeconds)
                     {
                     // exit the while loop as the i counter is not important
                     break;
@@ -128,7 +131,7 @@ namespace GALRENO.CentralServices
             } 
                 while (i==1000);
             // Recorded only after the key is chosen, so the next call continues from this suffix.
-            m_strLastKeyValStem = strStem;
+            m_strLastKeyValSeconds = strSecondsSinceEpochBase36;
             m_iLastKeyValCounter = i;
             LogService.ProcessScopedLog.Debug("New Technical Key generated: \"" + strValidKey + "\".");
             return strValidKey;
@@ -139,23 +142,25 @@ namespace GALRENO.CentralServices
         /// Generates a new UNI-form technical key value for a user.
         /// </summary>
         /// <returns></returns>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static string GenerateTechnicalKeyValue(int userNumber, string siteId)
         {
             // Same algorithm as the user/session overload, with the site and user passed in. It
-            // shares the same static last-stem state.
+            // shares the same static last-key state.
             int iUserNum = userNumber;
             string strSiteId = siteId;
          
             // we will loop until we get a valid key
             string strValidKey;  
             string strStem;
+            string strSecondsSinceEpochBase36;
             
             // convert the user number of this user to base 36
             // pad it out to three spaces with 0's if required
             string strUserNumBase36 = ConvertIntToBase36(iUserNum);
             if (strUserNumBase36.Length < 3)
             {
-                strUserNumBase36 = strUserNumBase36.PadRight(3, '0');
+                strUserNumBase36 = strUserNumBase36.PadLeft(3, '0');
             }
 
             int i;
@@ -167,7 +172,7 @@ namespace GALRENO.CentralServices
                 long lngUnixTime = GetUnixTime();
 
                 // convert unix time value to string and convert to base 36
-                string strSecondsSinceEpochBase36 = ConvertLongToBase36(lngUnixTime);
+                strSecondsSinceEpochBase36 = ConvertLongToBase36(lngUnixTime);
                
                 // Key Stem consists of:    secondsSinceEpochBase36 + siteid + usernum
                 // remember the two I digits are handled inside the loop 
@@ -183,7 +188,7 @@ namespace GALRENO.CentralServices
                 {
                 
                     // if It is not the same as the last time we generated a key we need a new time stamp
-                    if (strStem != m_strLastKeyValStem)
+                    if (strSecondsSinceEpochBase36 != m_strLastKeyValSeconds)
                     {
                     // exit the while loop as the i counter is not important
                     break;
@@ -206,7 +211,7 @@ namespace GALRENO.CentralServices
                 }
             } 
                 while (i==1000);
-            m_strLastKeyValStem = strStem;
+            m_strLastKeyValSeconds = strSecondsSinceEpochBase36;
             m_iLastKeyValCounter = i;
             LogService.ProcessScopedLog.Debug("New Technical Key generated: \"" + strValidKey + "\".");
             return strValidKey;

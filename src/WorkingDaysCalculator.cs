@@ -99,17 +99,17 @@ namespace GALRENO.CentralServices
             }
 
             // Each closure day counted between the original start and the result shifts the result
-            // one calendar day in the direction of travel.
+            // one working day in the direction of travel.
             if (iInterval != 0)
             {
                 int iTmp = bForward ? getHolidayCountFromDB(datFrom, retval, strDatabaseID) : getHolidayCountFromDB(retval, datFrom, strDatabaseID);
                 //msg has days when the company is closed.
 
-                if (iTmp != 0)
+                while (iTmp-- > 0)
                     if (bForward)
-                        retval = retval.AddDays(iTmp);
+                        retval = retval.AddDays(retval.DayOfWeek == DayOfWeek.Friday ? 3 : 1);
                     else
-                        retval = retval.AddDays(-iTmp);
+                        retval = retval.AddDays(retval.DayOfWeek == DayOfWeek.Monday ? -3 : -1);
             }
             return retval;
         }

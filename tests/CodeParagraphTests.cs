@@ -77,7 +77,7 @@ namespace GALRENO.CentralServices.Tests
 			{
 				CnCodeParagraph p = CnCodeParagraphManager.InsertUniqueCodeParagraph(session, TestDb.User(), list, "New text");
 				Assert.Equal("U00042", p.CodeValue);
-				Assert.Equal(TestDb.Scalar("select SITEID from SCSITEINFO") + "500", p.KeyVal.Substring(6, 5));
+				Assert.Equal(TestDb.Scalar("select SITEID from SCSITEINFO") + "005", p.KeyVal.Substring(6, 5));
 				Assert.Equal(p.KeyVal, Stored("KEYVAL", list, "U00042"));
 				Assert.Equal("New text", Stored("PARA", list, "U00042"));
 				Assert.NotNull(Stored("CREATEDATE", list, "U00042"));

@@ -2,6 +2,8 @@
 // calling module's domain classes (mapped in TestMapping.xml, tables made by Tables()).
 using System;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using GALRENO.CentralServices.SC;
 using GALRENO.UniformAppServices;
 using NullableTypes;
@@ -55,15 +57,21 @@ namespace GALRENO.CentralServices.Tests
 			{
 				Assert.Equal(13, key.Length);
 				Assert.InRange(Base36(key.Substring(0, 6)), before, after);
-				Assert.Equal("S9110", key.Substring(6, 5));
+				Assert.Equal("S9011", key.Substring(6, 5));
 			}
 			if (a.Substring(0, 6) == b.Substring(0, 6))
 				Assert.Equal(Base36(a.Substring(11)) + 1, Base36(b.Substring(11)));
+			// Another user in between, and many keys made at once, repeat no key.
+			string c = TechnicalKeyGenerator.GenerateTechnicalKeyValue(38, "S9"), d = TechnicalKeyGenerator.GenerateTechnicalKeyValue(37, "S9");
+			Assert.Equal(4, new[] { a, b, c, d }.Distinct().Count());
+			string[] keys = new string[400];
+			Parallel.For(0, keys.Length, n => keys[n] = TechnicalKeyGenerator.GenerateTechnicalKeyValue(37, "S9"));
+			Assert.Equal(keys.Length, keys.Distinct().Count());
 
 			UniformUser user = TestDb.User();
 			using (var session = TestDb.Session())
 			{
-				Assert.Equal(TestDb.Scalar("select SITEID from SCSITEINFO") + "500", TechnicalKeyGenerator.GenerateTechnicalKeyValue(user, session).Substring(6, 5));
+				Assert.Equal(TestDb.Scalar("select SITEID from SCSITEINFO") + "005", TechnicalKeyGenerator.GenerateTechnicalKeyValue(user, session).Substring(6, 5));
 				Assert.Throws<UniformException>(() => TechnicalKeyGenerator.GenerateTechnicalKeyValue(null, session));
 			}
 		}
@@ -103,6 +111,29 @@ namespace GALRENO.CentralServices.Tests
 			Assert.Equal(5m, TestDb.Scalar("select CHILDCNT from TKCASE where KEYVAL = @p0", other));
 			Assert.Equal(new[] { 1m, 2m }, notes.Select(n => n.NoteNo));
 			Assert.Equal(2m, TestDb.Scalar("select max(NOTENO) from TKNOTE where CASEKEY = @p0", c.KeyVal));
+		}
+
+		[Fact]
+		public async Task TwoSessionsTakeAParentCountInTurn()
+		{
+			Tables();
+			string parent = TestDb.Unique("K");
+			TestDb.Exec("insert into TKCASE (KEYVAL, CHILDCNT) values (@p0, 4)", parent);
+			UniformUser user = TestDb.User();
+			PkLine first = new PkLine { CaseKey = parent }, second = new PkLine { CaseKey = parent };
+			using (var a = TestDb.Session())
+			using (var b = TestDb.Session())
+			{
+				a.BeginTransaction();
+				PrimaryKeyGenerator.PopulatePrimaryKeyValues(first, a, user);
+				b.BeginTransaction();
+				Task other = Task.Run(() => { PrimaryKeyGenerator.PopulatePrimaryKeyValues(second, b, user); b.CommitTransaction(); });
+				Thread.Sleep(500);
+				a.CommitTransaction();
+				await other;
+			}
+			Assert.Equal(new[] { 5m, 6m }, new[] { first.LineNo, second.LineNo });
+			Assert.Equal(6m, TestDb.Scalar("select CHILDCNT from TKCASE where KEYVAL = @p0", parent));
 		}
 
 		[Fact]

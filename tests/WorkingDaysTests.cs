@@ -43,6 +43,8 @@ namespace GALRENO.CentralServices.Tests
 			Closures();
 			// Mon 1 09:00 + 3 is Thu 4; the closure on Thu 4 moves it on; Mon 1 00:00 lies before the start.
 			Assert.Equal(June(5), WorkingDaysCalculator.DateAddWorkingDays(June(1), 3, Db));
+			// Mon 1 + 4 is Fri 5; the closure on Thu 4 moves it on to the next working day.
+			Assert.Equal(June(8), WorkingDaysCalculator.DateAddWorkingDays(June(1), 4, Db));
 			// Fri 5 - 3 is Tue 2; the closure on Thu 4 moves it back.
 			Assert.Equal(June(1), WorkingDaysCalculator.DateAddWorkingDays(June(5), -3, Db));
 			// Mon 1 09:00 to Wed 10 09:00 is 7 weekdays, less Thu 4.
