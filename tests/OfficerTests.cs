@@ -54,7 +54,7 @@ namespace GALRENO.CentralServices.Tests
 				string longName = TestDb.Unique("L");
 				TestDb.Exec("insert into CNOFFICER (OFFCODE, TITLE, FIRSTNAME, SURNAME) values (@p0, 'Mr', @p1, @p2)", longName, new string('F', 30), new string('S', 29));
 				Assert.Equal("Mr " + new string('F', 30) + " " + new string('S', 26), CnOfficerCodeManager.GetCnOfficerByOfficerCode(session, longName).Name);
-				Assert.Equal(new[] { first, second }, CnOfficerCodeManager.GetCnOfficersByTeamCode(session, team).Select(o => o.OfficerCode).OrderBy(c => c).ToArray());
+				Assert.Equal(new[] { first, second }.OrderBy(c => c), CnOfficerCodeManager.GetCnOfficersByTeamCode(session, team).Select(o => o.OfficerCode).OrderBy(c => c).ToArray());
 				Assert.Null(CnOfficerCodeManager.GetCnOfficersByTeamCode(session, ""));
 			}
 		}
