@@ -45,6 +45,7 @@ namespace GALRENO.CentralServices.Tests
 				AddCode(list, new[] { "B", "Banana", null, null });
 				Assert.Same(first, CnCodeManager.GetCnCodeListByListName(session, list));
 				Assert.Null(CnCodeManager.GetCnCodeListByListName(session, TestDb.Unique("NOLIST")));
+				Assert.Null(CnCodeManager.GetCnCodeByListName(session, TestDb.Unique("NOLIST"), "A"));
 			}
 		}
 

@@ -99,9 +99,9 @@ namespace GALRENO.CentralServices.Tests
 			using (var session = TestDb.Session())
 			{
 				Assert.Equal("U00042", CnCodeParagraphManager.CreateParagraphCode(session, TestDb.User(), list, "One", counter));
-				Assert.Equal(43m, TestDb.Scalar("select CNTRVALUE from CNCOUNTER where CNTRNAME = @p0", counter));
+				Assert.Equal(42m, TestDb.Scalar("select CNTRVALUE from CNCOUNTER where CNTRNAME = @p0", counter));
 				Assert.Equal("U00007", CnCodeParagraphManager.CreateParagraphCode(session, TestDb.User(), list, "Seven", counter, 7));
-				Assert.Equal(43m, TestDb.Scalar("select CNTRVALUE from CNCOUNTER where CNTRNAME = @p0", counter));
+				Assert.Equal(42m, TestDb.Scalar("select CNTRVALUE from CNCOUNTER where CNTRNAME = @p0", counter));
 				Assert.Equal("U00011", CnCodeParagraphManager.CreateParagraphCodes(session, TestDb.User(), list, "Eleven", counter2, 5));
 				Assert.Equal(15m, TestDb.Scalar("select CNTRVALUE from CNCOUNTER where CNTRNAME = @p0", counter2));
 

@@ -77,6 +77,12 @@ namespace GALRENO.CentralServices.Tests
 			using (var session = TestDb.Session())
 				DiaryManager.ConsolidateDiaryItemsWithDataBase(again, session, TestDb.User());
 			Assert.Equal(new[] { "system's", "user's" }, Comments("MDKEYVAL2", users));
+
+			// Nothing built now: the SYSTEM rows among the keys are deleted.
+			again.Items = null;
+			using (var session = TestDb.Session())
+				DiaryManager.ConsolidateDiaryItemsWithDataBase(again, session, TestDb.User());
+			Assert.Equal(new[] { "user's" }, Comments("MDKEYVAL2", users));
 		}
 
 		[Fact]
@@ -92,7 +98,7 @@ namespace GALRENO.CentralServices.Tests
 				Stored(item);
 			}
 			CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
+			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
 			try
 			{
 				using (var session = TestDb.Session())

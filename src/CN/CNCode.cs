@@ -60,9 +60,8 @@ namespace GALRENO.CentralServices.CN
 				// sort by what users see, not by CodeValue.
 				return this.CodeText.CompareTo(otherCode.CodeText);
 			}
-			// When either text is null the codes compare as equal, so their relative order after a
-			// sort is not fixed.
-			return 0;
+			// A null text sorts before any text, and two null texts compare as equal.
+			return string.Compare(CodeText, otherCode.CodeText);
 		}
 		#endregion
 

@@ -328,7 +328,7 @@ namespace GALRENO.CentralServices.CN
 			// If the given fieldname is not equal to its listname, fix the listname field of 
 			// the codelist and its codes to show the fieldname so that the codelist wont 
 			// cause any confusions to the clients calling this function.
-			if (strFieldName != listName)
+			if (codelist != null && strFieldName != listName)
 			{
 				codelist.ListName = strFieldName;
 				foreach (CnCode code in codelist.CodeValues)
@@ -591,6 +591,10 @@ namespace GALRENO.CentralServices.CN
 		{
 			// Uses the cached list, which never contains historic codes.
 			CnCodeList list = GetCnCodeListByListName(session, strListName);
+			if (list == null)
+			{
+				return null;
+			}
 			return list.GetCnCodeFromList(strCodeValue);
 		}
 
@@ -736,6 +740,7 @@ namespace GALRENO.CentralServices.CN
 			// These keys must match the names written in GetObjectData.
 			m_strListName = info.GetString("ListName");
 			m_strCodeValue = info.GetString("CodeValue");
+			mCodeCategory = info.GetString("CodeCategory");
 		}
 
 
@@ -744,6 +749,7 @@ namespace GALRENO.CentralServices.CN
 		{
 			info.AddValue("ListName", m_strListName, typeof(string));
 			info.AddValue("CodeValue", m_strCodeValue, typeof(string));
+			info.AddValue("CodeCategory", mCodeCategory, typeof(string));
 
 			base.GetObjectData(info, context);
 		}

@@ -295,11 +295,15 @@ namespace GALRENO.CentralServices.CN
 
 			CnCounter counter = new CnCounter();
 			counter = (CnCounter) session.RetrieveObject(counterSelect, typeof (CnCounter));
+			if (counter == null)
+			{
+				throw new RecordDoesNotExistException("There is no CNCOUNTER with a CNTRNAME of \"" + CounterNameVal + "\".");
+			}
 
 			//Since returned object handled as NullableTypes.NullableDecimal, have the place get the value
 			NullableTypes.NullableDecimal counterVal = counter.Value;
-			// Codes use the stored value plus one, and the stored value plus two is written back.
-			// For example, counter 41 gives code "U00042" and leaves the counter at 43.
+			// Codes use the stored value plus one, which is written back.
+			// For example, counter 41 gives code "U00042" and leaves the counter at 42.
 			int counterCompare = (int)counterVal + 1;
 					  //SS_60089 June 16 2004
 
@@ -328,7 +332,7 @@ namespace GALRENO.CentralServices.CN
 			// not written.
 			session.InsertObject(theParagraph);
 
-			counter.Value = (int)counterVal + 2;
+			counter.Value = (int)counterVal + 1;
 			session.UpdateObject(counter);
 
 			return theParagraph.CodeValue;
@@ -409,6 +413,10 @@ namespace GALRENO.CentralServices.CN
 
 			CnCounter counter = new CnCounter();
 			counter = (CnCounter) session.RetrieveObject(counterSelect, typeof (CnCounter));
+			if (counter == null)
+			{
+				throw new RecordDoesNotExistException("There is no CNCOUNTER with a CNTRNAME of \"" + CounterNameVal + "\".");
+			}
 
 			//Since returned object handled as NullableTypes.NullableDecimal, have the place get the value
 			NullableTypes.NullableDecimal counterVal = counter.Value;

@@ -52,6 +52,10 @@ namespace GALRENO.CentralServices.CN
             counterSelect.UseLiteralSQL(selStmt);
 
             CnCounter counter = (CnCounter)persistence.RetrieveObject(counterSelect, typeof (CnCounter));
+            if (counter == null)
+            {
+                throw new UniformAppServices.RecordDoesNotExistException("There is no CNCOUNTER with a CNTRNAME of \"" + counterName + "\".");
+            }
             // The stored value and the returned value are the same: 41 in the table becomes 42,
             // both stored and returned. Limit is not consulted.
             counter.Value = counter.Value + 1;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using GALRENO.Persistence;
 using GALRENO.Persistence.QueryObjects;
 using GALRENO.Persistence.ORMetadata;
@@ -97,10 +98,9 @@ namespace GALRENO.CentralServices.CN
 			exp.AppendBasicPredicate("DIOFFICER",ValueComparisonOperator.Equals,ValueMapper.SqlFormatInputValueForSelect(officerCode,SqlDataType.SqlString));
 			exp.AppendBasicPredicate("SUBSYS",ValueComparisonOperator.Equals,ValueMapper.SqlFormatInputValueForSelect(moduleCode,SqlDataType.SqlString));
 
-			// ToShortDateString follows the thread culture, so the literal only fits the
-			// DD/MM/YYYY mask when that culture writes dates day/month/year. Time of day is
-			// dropped from both bounds.
-			exp.AppendBetweenPredicate("DIDATE","to_date('"+startDate.ToShortDateString()+"','DD/MM/YYYY')","to_date('"+endDate.ToShortDateString()+"','DD/MM/YYYY')");
+			// The literals are written day/month/year whatever the thread culture, to fit the
+			// DD/MM/YYYY mask. Time of day is dropped from both bounds.
+			exp.AppendBetweenPredicate("DIDATE","to_date('"+startDate.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)+"','DD/MM/YYYY')","to_date('"+endDate.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture)+"','DD/MM/YYYY')");
 
 			selstat.SearchCondition=new SearchByExpression(exp);
 				
@@ -162,6 +162,11 @@ namespace GALRENO.CentralServices.CN
 			{
 				//CNDiaryItem array from current domain object implementation
 				CNDiaryItem[] currentDiaryItems = diaryGenerator.BuildNewDiaryRecords();
+				// Nothing built now: every SYSTEM row found is deleted below.
+				if (currentDiaryItems == null)
+				{
+					currentDiaryItems = new CNDiaryItem[0];
+				}
 
 				//The diary rec are associated with the current diarised object in the database
 				//Now Consolidate the two sets together: Database and diary Implementation
