@@ -91,30 +91,29 @@ namespace GALRENO.CentralServices.CN
         public static ArrayList GetApplicationLogRecsByKeyVal(string strKeyVal, 
                                             ArrayList arrModuleList, PersistenceSession persistSession)
 		{
-			string strAndClmt = "";
+			string strSubsysClause = "";
 			if(arrModuleList.Count == 1)
-				strAndClmt = " AND A.SUBSYS IN ('" + SqlFormatter.EscapeApostrophes((string)arrModuleList[0]) + "')";
+				strSubsysClause = " AND A.SUBSYS IN ('" + SqlFormatter.EscapeApostrophes((string)arrModuleList[0]) + "')";
 			else if(arrModuleList.Count > 0)
 			{
-				strAndClmt = " AND A.SUBSYS IN (";
+				strSubsysClause = " AND A.SUBSYS IN (";
 				foreach(string strModLit in arrModuleList)
-					strAndClmt += "'" + SqlFormatter.EscapeApostrophes(strModLit) + "',";
+					strSubsysClause += "'" + SqlFormatter.EscapeApostrophes(strModLit) + "',";
 				// This drops the trailing comma, e.g. "('A','B'," becomes "('A','B'" before ")" is
 				// added.
-				strAndClmt = strAndClmt.Substring(0, strAndClmt.Length-1);
-				strAndClmt += ")";
+				strSubsysClause = strSubsysClause.Substring(0, strSubsysClause.Length-1);
+				strSubsysClause += ")";
 			}
 
 			string strSql = "SELECT A.KEYVAL, A.SUBSYS, A.REFVAL, A.OPENDD, A.CLOSEDD, " +
                             "A.DESCR, A.STATUS FROM CNAPPLLOG A, CNAPPLPROP B ";
 			strSql += "WHERE B.KEYVAL = A.KEYVAL AND B.PRKEYVAL = '" +
                                                         SqlFormatter.EscapeApostrophes(strKeyVal) + "' ";
-			if(strAndClmt != "")
-				strSql += strAndClmt;
+			if(strSubsysClause != "")
+				strSql += strSubsysClause;
 			strSql += " ORDER BY A.SUBSYS";
 
-			Type applicationLog = typeof(ApplicationLogItem);
-			ArrayList arr = persistSession.RetrieveObjectList(strSql, applicationLog);
+			ArrayList arr = persistSession.RetrieveObjectList(strSql, typeof(ApplicationLogItem));
 			// This returns null, not an empty list, when nothing matches, so callers must check
 			// for null.
 			if(arr.Count == 0)
@@ -133,7 +132,7 @@ namespace GALRENO.CentralServices.CN
     {
         SelectStatement sel = new SelectStatement();
         Expression exp = new Expression();
-        ArrayList outerSelect = new ArrayList();
+        ArrayList subSelectList = new ArrayList();
         CNApplicationLogItem[] retVal = null;
         String propertyKeyValueList = "";
 
@@ -152,8 +151,8 @@ namespace GALRENO.CentralServices.CN
             }
             // The subselect goes in as one IN value, so the property-to-application join runs in
             // the database.
-            outerSelect.Add("SELECT B.KEYVAL FROM CNAPPLPROP B WHERE B.PRKEYVAL IN (" + propertyKeyValueList + ")");
-            exp.AppendInPredicate("KEYVAL", ((String[])outerSelect.ToArray(typeof(string))));
+            subSelectList.Add("SELECT B.KEYVAL FROM CNAPPLPROP B WHERE B.PRKEYVAL IN (" + propertyKeyValueList + ")");
+            exp.AppendInPredicate("KEYVAL", ((String[])subSelectList.ToArray(typeof(string))));
             sel.SearchCondition = new SearchByExpression(exp);
 
             Type type = typeof(CNApplicationLogItem);

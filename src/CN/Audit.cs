@@ -150,8 +150,8 @@ namespace GALRENO.CentralServices.CN
                 strScreenName = "UFWEB"; 
 
             // record audit only if system preferences allow auditing
-            SiteInfo cache = SiteInfoCache.GetCurrentContextSiteInfo(session);
-            if (!cache.SitePreferences.IsAuditingEnabled())
+            SiteInfo siteInfo = SiteInfoCache.GetCurrentContextSiteInfo(session);
+            if (!siteInfo.SitePreferences.IsAuditingEnabled())
             {
                 return;
             }

@@ -268,8 +268,7 @@ namespace GALRENO.CentralServices.CN
 		public static CnCodeList GetCnCodeListByFieldName(PersistenceSession session, string strFieldName)
 		{
 			string strListName = GetCnCodeListNameByFieldName(session, strFieldName);
-			CnCodeList codelist = GetCnCodeListByListName( session, strListName );
-			return codelist;
+			return GetCnCodeListByListName( session, strListName );
 		}
 
 
@@ -609,8 +608,7 @@ namespace GALRENO.CentralServices.CN
 		public static CnCode GetCnCodeByFieldName(PersistenceSession session, string strFieldName, string strCodeValue)
 		{
 			string listName = GetCnCodeListNameByFieldName(session, strFieldName);
-			CnCode code = GetCnCodeByListName( session, listName, strCodeValue );
-			return code;
+			return GetCnCodeByListName( session, listName, strCodeValue );
 		}
 
 

@@ -111,25 +111,24 @@ namespace GALRENO.CentralServices.CN
 
 					while (reader.Read())
 					{
-						string strSource = reader.GetValue(iSegmOrdinal).ToString();
+						string strSegment = reader.GetValue(iSegmOrdinal).ToString();
 						// The tail is trimmed only when the text ends exactly with this row's SEGM
 						// value. Example: 120 characters ending in a 20-character match keep the
 						// first 100 before DATA is appended.
-						if (m_strCompleteParagraphText.Length >= strSource.Length &&
-							m_strCompleteParagraphText.EndsWith(strSource) )
+						if (m_strCompleteParagraphText.Length >= strSegment.Length &&
+							m_strCompleteParagraphText.EndsWith(strSegment) )
 						{
 							// As the ORM also brings in the end of the text in the main row all the previous
 							// segments we need to snip off the end text. We have to get the end text as we don't know
 							// the overall length of the CNCODEPARAGRAPH.PARA column. This can vary.
 							m_strCompleteParagraphText = m_strCompleteParagraphText.Remove(
-								m_strCompleteParagraphText.Length - strSource.Length, strSource.Length);
+								m_strCompleteParagraphText.Length - strSegment.Length, strSegment.Length);
 						}
 						// Null DATA adds nothing, but the trimming above has still been applied
 						// for that row.
 						if (!reader.IsDBNull(iDataOrdinal))
 						{
-							object obj = reader.GetValue(iDataOrdinal);
-							m_strCompleteParagraphText +=  Convert.ToString(obj);
+							m_strCompleteParagraphText +=  Convert.ToString(reader.GetValue(iDataOrdinal));
 						}
 					}
 

@@ -225,34 +225,34 @@ namespace GALRENO.CentralServices.CN
 
                 // Each CN_CODE_PARAGRAPH table has a counter stored in the CN_CODE_COUNTER table, the counter name
                 // always corresponds to the list name.
-                string paragraphValue = ReferenceValueGenerator.GetAndIncrementCounterValue(session, listName);
+                string strCounterVal = ReferenceValueGenerator.GetAndIncrementCounterValue(session, listName);
         
                 // Pads the counter value to five digits after "U": 7 gives "U00007", 42 gives
                 // "U00042", 12345 gives "U12345". A value of six or more digits matches no branch
                 // and leaves the code empty.
-                if (paragraphValue.ToString().Length == 1)
+                if (strCounterVal.Length == 1)
                 {
-                    strCodeValue = "U0000" + paragraphValue;
+                    strCodeValue = "U0000" + strCounterVal;
                 }
         
-                else if (paragraphValue.ToString().Length == 2)
+                else if (strCounterVal.Length == 2)
                 {
-                    strCodeValue = "U000" + paragraphValue;
+                    strCodeValue = "U000" + strCounterVal;
                 }
         
-                else if (paragraphValue.ToString().Length == 3)
+                else if (strCounterVal.Length == 3)
                 {
-                    strCodeValue = "U00" + paragraphValue;
+                    strCodeValue = "U00" + strCounterVal;
                 }
         
-                else if (paragraphValue.ToString().Length == 4)
+                else if (strCounterVal.Length == 4)
                 {
-                    strCodeValue = "U0" + paragraphValue;
+                    strCodeValue = "U0" + strCounterVal;
                 }
         
-                else if (paragraphValue.ToString().Length == 5)
+                else if (strCounterVal.Length == 5)
                 {
-                    strCodeValue = "U" + paragraphValue;
+                    strCodeValue = "U" + strCounterVal;
                 }
 
                 LogService.ProcessScopedLog.Debug("New unique paragraph code created: " + strCodeValue);
@@ -293,8 +293,7 @@ namespace GALRENO.CentralServices.CN
 
 			counterSelect.UseLiteralSQL(SelCounter);
 
-			CnCounter counter = new CnCounter();
-			counter = (CnCounter) session.RetrieveObject(counterSelect, typeof (CnCounter));
+			CnCounter counter = (CnCounter) session.RetrieveObject(counterSelect, typeof (CnCounter));
 			if (counter == null)
 			{
 				throw new RecordDoesNotExistException("There is no CNCOUNTER with a CNTRNAME of \"" + CounterNameVal + "\".");
@@ -304,28 +303,28 @@ namespace GALRENO.CentralServices.CN
 			NullableTypes.NullableDecimal counterVal = counter.Value;
 			// Codes use the stored value plus one, which is written back.
 			// For example, counter 41 gives code "U00042" and leaves the counter at 42.
-			int counterCompare = (int)counterVal + 1;
+			int iCodeNumber = (int)counterVal + 1;
 					  //SS_60089 June 16 2004
 
-			if (counterCompare.ToString().Length == 1)
+			if (iCodeNumber.ToString().Length == 1)
 			{
-				theParagraph.CodeValue = "U0000" + counterCompare;
+				theParagraph.CodeValue = "U0000" + iCodeNumber;
 			} 
-			else if (counterCompare.ToString().Length == 2)
+			else if (iCodeNumber.ToString().Length == 2)
 			{
-				theParagraph.CodeValue = "U000" + counterCompare;
+				theParagraph.CodeValue = "U000" + iCodeNumber;
 			}
-			else if (counterCompare.ToString().Length == 3)
+			else if (iCodeNumber.ToString().Length == 3)
 			{
-				theParagraph.CodeValue = "U00" + counterCompare;
+				theParagraph.CodeValue = "U00" + iCodeNumber;
 			}
-			else if (counterCompare.ToString().Length == 4)
+			else if (iCodeNumber.ToString().Length == 4)
 			{
-				theParagraph.CodeValue = "U0" + counterCompare;
+				theParagraph.CodeValue = "U0" + iCodeNumber;
 			}
-			else if (counterCompare.ToString().Length == 5)
+			else if (iCodeNumber.ToString().Length == 5)
 			{
-				theParagraph.CodeValue = "U" + counterCompare;
+				theParagraph.CodeValue = "U" + iCodeNumber;
 			}
 
 			// The insert comes before the counter update, so if the insert throws, the counter is
@@ -361,28 +360,28 @@ namespace GALRENO.CentralServices.CN
 			counterSelect.UseLiteralSQL(SelCounter);
 
 			//As this is a 2nd method createpagaphcode, the count just needs to be captured.
-			int counterCompare = count;
+			int iCodeNumber = count;
 			//SS_60089 June 16 2004
 
-			if (counterCompare.ToString().Length == 1)
+			if (iCodeNumber.ToString().Length == 1)
 			{
-				theParagraph.CodeValue = "U0000" + counterCompare;
+				theParagraph.CodeValue = "U0000" + iCodeNumber;
 			} 
-			else if (counterCompare.ToString().Length == 2)
+			else if (iCodeNumber.ToString().Length == 2)
 			{
-				theParagraph.CodeValue = "U000" + counterCompare;
+				theParagraph.CodeValue = "U000" + iCodeNumber;
 			}
-			else if (counterCompare.ToString().Length == 3)
+			else if (iCodeNumber.ToString().Length == 3)
 			{
-				theParagraph.CodeValue = "U00" + counterCompare;
+				theParagraph.CodeValue = "U00" + iCodeNumber;
 			}
-			else if (counterCompare.ToString().Length == 4)
+			else if (iCodeNumber.ToString().Length == 4)
 			{
-				theParagraph.CodeValue = "U0" + counterCompare;
+				theParagraph.CodeValue = "U0" + iCodeNumber;
 			}
-			else if (counterCompare.ToString().Length == 5)
+			else if (iCodeNumber.ToString().Length == 5)
 			{
-				theParagraph.CodeValue = "U" + counterCompare;
+				theParagraph.CodeValue = "U" + iCodeNumber;
 			}
 
 			session.InsertObject(theParagraph);
@@ -411,8 +410,7 @@ namespace GALRENO.CentralServices.CN
 
 			counterSelect.UseLiteralSQL(SelCounter);
 
-			CnCounter counter = new CnCounter();
-			counter = (CnCounter) session.RetrieveObject(counterSelect, typeof (CnCounter));
+			CnCounter counter = (CnCounter) session.RetrieveObject(counterSelect, typeof (CnCounter));
 			if (counter == null)
 			{
 				throw new RecordDoesNotExistException("There is no CNCOUNTER with a CNTRNAME of \"" + CounterNameVal + "\".");
@@ -422,28 +420,28 @@ namespace GALRENO.CentralServices.CN
 			NullableTypes.NullableDecimal counterVal = counter.Value;
 			// The code uses the stored value plus one.
 			counterVal = counterVal + 1;
-			int counterCompare = (int) counterVal;
+			int iCodeNumber = (int) counterVal;
 			//SS_60089 June 16 2004
 
-			if (counterCompare.ToString().Length == 1)
+			if (iCodeNumber.ToString().Length == 1)
 			{
-				theParagraph.CodeValue = "U0000" + counterCompare;
+				theParagraph.CodeValue = "U0000" + iCodeNumber;
 			} 
-			else if (counterCompare.ToString().Length == 2)
+			else if (iCodeNumber.ToString().Length == 2)
 			{
-				theParagraph.CodeValue = "U000" + counterCompare;
+				theParagraph.CodeValue = "U000" + iCodeNumber;
 			}
-			else if (counterCompare.ToString().Length == 3)
+			else if (iCodeNumber.ToString().Length == 3)
 			{
-				theParagraph.CodeValue = "U00" + counterCompare;
+				theParagraph.CodeValue = "U00" + iCodeNumber;
 			}
-			else if (counterCompare.ToString().Length == 4)
+			else if (iCodeNumber.ToString().Length == 4)
 			{
-				theParagraph.CodeValue = "U0" + counterCompare;
+				theParagraph.CodeValue = "U0" + iCodeNumber;
 			}
-			else if (counterCompare.ToString().Length == 5)
+			else if (iCodeNumber.ToString().Length == 5)
 			{
-				theParagraph.CodeValue = "U" + counterCompare;
+				theParagraph.CodeValue = "U" + iCodeNumber;
 			}
 			#region "Actual Paragraph Code DB Insert"
 			session.InsertObject(theParagraph);

@@ -63,7 +63,7 @@ namespace GALRENO.CentralServices.CN
 			
 			if (mvsValues.RepeatCount > 1)
 			{	// We have multiple results to process - add the objects to an array list and return it as objInitialValues
-				ArrayList objInitalValueArray = new ArrayList(mvsValues.RepeatCount);
+				ArrayList objInitialValueArray = new ArrayList(mvsValues.RepeatCount);
 
 				for (int i = 0; i <= mvsValues.RepeatCount - 1; i++)
 				{
@@ -75,11 +75,11 @@ namespace GALRENO.CentralServices.CN
 					GetInitialValues(i, objectMap, objectType, strSetName, mvsValues, ref objSingleValue);
 
 					// Add it to the array list
-					objInitalValueArray.Add(objSingleValue);
+					objInitialValueArray.Add(objSingleValue);
 				}
 
 				// Assign the result to the supplied object reference
-				objInitialValues = objInitalValueArray;			
+				objInitialValues = objInitialValueArray;			
 			}
 			else
 			{
@@ -94,7 +94,7 @@ namespace GALRENO.CentralServices.CN
 		/// Populates the value of the supplied reference (objInitialValues) with the repeat index matched
 		/// values matching the supplied set name.
 		/// </summary>
-		/// <param name="RepeatIndex">The repeat invster to get the matched values from</param>
+		/// <param name="RepeatIndex">The repeat index to get the matched values from</param>
 		/// <param name="objectMap">The map of type to database values (the business class for which were
 		/// looking for initial values)</param>
 		/// <param name="objectType">The type of the mapped class</param>
@@ -181,7 +181,7 @@ namespace GALRENO.CentralServices.CN
 			
 			if (mvsValues.RepeatCount > 1)
 			{	// We have multiple results to process - add the objects to an array list and return it as objInitialValues
-				ArrayList objInitalValueArray = new ArrayList(mvsValues.RepeatCount);
+				ArrayList objInitialValueArray = new ArrayList(mvsValues.RepeatCount);
 
 				for (int i = 0; i <= mvsValues.RepeatCount - 1; i++)
 				{
@@ -189,11 +189,11 @@ namespace GALRENO.CentralServices.CN
 					object objSingleValue = GetInitialValues(i, objectMap, objectType, strSetName, mvsValues);
 
 					// Add it to the array list
-					objInitalValueArray.Add(objSingleValue);
+					objInitialValueArray.Add(objSingleValue);
 				}
 
 				// Return the results
-				return objInitalValueArray;
+				return objInitialValueArray;
 			}
 			else
 			{

@@ -106,24 +106,24 @@ namespace GALRENO.CentralServices.CN
 			// Non-empty parts are joined by single spaces. Title "Mr", no FirstName and Surname
 			// "Smith" give "Mr Smith". If all three are empty, Name stays null.
 			Name = null;
-			if(!StringUtils.StringIsNullOrEmpty((m_strTitle)))
+			if(!StringUtils.StringIsNullOrEmpty(m_strTitle))
 			{
 				// set the leading space
 				Name = m_strTitle;
-				if(!StringUtils.StringIsNullOrEmpty((m_strFirstName)) || !StringUtils.StringIsNullOrEmpty((m_strSurname)))
+				if(!StringUtils.StringIsNullOrEmpty(m_strFirstName) || !StringUtils.StringIsNullOrEmpty(m_strSurname))
 				{
 					Name += " ";
 				}
 			}
-			if(!StringUtils.StringIsNullOrEmpty((m_strFirstName)))
+			if(!StringUtils.StringIsNullOrEmpty(m_strFirstName))
 			{
 				Name += m_strFirstName;
-				if(!StringUtils.StringIsNullOrEmpty((m_strSurname)))
+				if(!StringUtils.StringIsNullOrEmpty(m_strSurname))
 				{
 					Name += " ";
 				}
 			}
-			if(!StringUtils.StringIsNullOrEmpty((m_strSurname)))
+			if(!StringUtils.StringIsNullOrEmpty(m_strSurname))
 			{
 				Name += m_strSurname;
 			}

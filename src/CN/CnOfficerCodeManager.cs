@@ -109,7 +109,7 @@ namespace GALRENO.CentralServices.CN
         /// </summary>
         public static CnOfficer GetCnOfficerByOfficerCode(PersistenceSession session, string strOfficerCode)
         {
-            CnOfficer myOffice = null;
+            CnOfficer officer = null;
 
             if (!StringUtils.StringIsNullOrEmpty(strOfficerCode))
             {
@@ -121,10 +121,10 @@ namespace GALRENO.CentralServices.CN
 
                 Type myOfficerType = typeof(CnOfficer);
                 SelectStatement myselect = SelectStatementBuilder.BuildStatement(myOfficerType, expClause);
-                myOffice = (CnOfficer)session.RetrieveObject(myselect, myOfficerType);
+                officer = (CnOfficer)session.RetrieveObject(myselect, myOfficerType);
             }
 
-            return myOffice;
+            return officer;
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace GALRENO.CentralServices.CN
         /// </summary>
         public static CnOfficer[] GetCnOfficersByTeamCode(PersistenceSession session, string teamCode)
         {
-            CnOfficer[] CnOfficers = null;
+            CnOfficer[] officers = null;
 
            if (!StringUtils.StringIsNullOrEmpty(teamCode))
             {
@@ -149,18 +149,18 @@ namespace GALRENO.CentralServices.CN
 				expClause.AppendInPredicate("OFFCODE", querylist);
 				Type myOfficerType = typeof(CnOfficer);
 				SelectStatement myselect = SelectStatementBuilder.BuildStatement(myOfficerType, expClause);
-				CnOfficers = (CnOfficer[])session.RetrieveObjectList(myselect, myOfficerType).ToArray(typeof(CnOfficer));
+				officers = (CnOfficer[])session.RetrieveObjectList(myselect, myOfficerType).ToArray(typeof(CnOfficer));
             }
 
-            return CnOfficers;
+            return officers;
         }
 
         public NullableDecimal GetCnOfficerInspectionCost
                 (PersistenceSession session, string officerCode, string Miles, string Hours)
         {
             CnOfficer officer = null;
-            NullableDecimal alwaysAllowance = new NullableDecimal(0);
-            NullableDecimal OfficerAllowance = new NullableDecimal(0);
+            NullableDecimal mileageAllowance = new NullableDecimal(0);
+            NullableDecimal hourlyAllowance = new NullableDecimal(0);
 
             if (!StringUtils.StringIsNullOrEmpty(officerCode))
             {
@@ -170,9 +170,9 @@ namespace GALRENO.CentralServices.CN
                     if (!StringUtils.StringIsNullOrEmpty(Miles))
                     {
                         NullableDecimal miles = Convert.ToDecimal(Miles);
-                        alwaysAllowance = miles * officer.MilageRate;
+                        mileageAllowance = miles * officer.MilageRate;
                     }
-                    if (!StringUtils.StringIsNullOrEmpty(Hours) && !StringUtils.StringIsNullOrEmpty(Hours))
+                    if (!StringUtils.StringIsNullOrEmpty(Hours))
                     {
                         // The hourly figure is HourlyRate raised by the on-cost percentage, plus
                         // CarAllowance divided by 140. Example: rate 20, on-cost 25 and allowance
@@ -184,14 +184,14 @@ namespace GALRENO.CentralServices.CN
                         // Convert.ToDecimal parses with the current culture and throws
                         // FormatException on non-numeric text. Miles is parsed the same way.
                         NullableDecimal hrs = Convert.ToDecimal(Hours);
-                        OfficerAllowance = hrs * OfficerTotalHourlyRate;
+                        hourlyAllowance = hrs * OfficerTotalHourlyRate;
                     }
                 }
             }
 
             // Zero when the officer code is empty or no officer is found. Otherwise the mileage
             // cost and hourly cost are summed.
-            return (alwaysAllowance + OfficerAllowance);
+            return (mileageAllowance + hourlyAllowance);
         }
 	}
 }

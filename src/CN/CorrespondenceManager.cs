@@ -74,7 +74,7 @@ namespace GALRENO.CentralServices.CN
 			
 			//build select statement
 
-			SelectStatement temp = SelectStatementBuilder.BuildStatementWithNewBasicPredicate(typeof(Correspondence),"MDKEYVAL",
+			SelectStatement selectStmt = SelectStatementBuilder.BuildStatementWithNewBasicPredicate(typeof(Correspondence),"MDKEYVAL",
 				ValueComparisonOperator.eq, SqlFormatter.WrapStringWithApostrophes(SqlFormatter.EscapeApostrophes(moduleTechnicalKey))); 
 				
 			//try to retrieve records from database
@@ -85,7 +85,7 @@ namespace GALRENO.CentralServices.CN
 				// empty string rather than null. No matching rows give an empty array. Any failure
 				// is logged and rethrown as a UniformException with the original as the inner
 				// exception.
-				ArrayList records = session.RetrieveObjectList(temp, typeof(Correspondence));
+				ArrayList records = session.RetrieveObjectList(selectStmt, typeof(Correspondence));
 
 				return (Correspondence[])records.ToArray(typeof(Correspondence));
 			}
@@ -269,9 +269,9 @@ namespace GALRENO.CentralServices.CN
 				// stops the update.
 				SelectCountStatement myCountStatement = new SelectCountStatement("CNCORRES", myCNCORRESSearch.SearchCondition);
 
-				int SelectCount=session.SelectCountEx(myCountStatement);
+				int iRowCount=session.SelectCountEx(myCountStatement);
 
-				if (SelectCount != 1)
+				if (iRowCount != 1)
 				{
 					throw new UniformException("Correspondence you are trying to update does not exist in database");
 				}

@@ -105,9 +105,7 @@ namespace GALRENO.CentralServices.CN
 			selstat.SearchCondition=new SearchByExpression(exp);
 				
 			Type diaryObjType=typeof(CNDiaryItem);
-			CNDiaryItem [] diaryItems=(CNDiaryItem[]) persistSession.RetrieveObjectList(selstat,diaryObjType).ToArray(diaryObjType);
-
-			return diaryItems;
+			return (CNDiaryItem[]) persistSession.RetrieveObjectList(selstat,diaryObjType).ToArray(diaryObjType);
 		}
         public static CNDiaryItem[] getDairyItemsByMDkeyval(PersistenceSession persistSession, string[] mdkeyvals)
         {
@@ -121,8 +119,7 @@ namespace GALRENO.CentralServices.CN
       
             selstat.SearchCondition = new SearchByExpression(exp);
             Type diaryObjType = typeof(CNDiaryItem);
-            CNDiaryItem[] diaryItems = (CNDiaryItem[])persistSession.RetrieveObjectList(selstat, diaryObjType).ToArray(diaryObjType);
-            return diaryItems;
+            return (CNDiaryItem[])persistSession.RetrieveObjectList(selstat, diaryObjType).ToArray(diaryObjType);
         }
         
 
@@ -139,8 +136,7 @@ namespace GALRENO.CentralServices.CN
             selstat.SearchCondition = new SearchByExpression(exp);
 
             Type diaryObjType = typeof(CNDiaryItem);
-            CNDiaryItem[] diaryItems = (CNDiaryItem[])persistSession.RetrieveObjectList(selstat, diaryObjType).ToArray(diaryObjType);
-            return diaryItems;
+            return (CNDiaryItem[])persistSession.RetrieveObjectList(selstat, diaryObjType).ToArray(diaryObjType);
         }
         /// <summary>
         /// This brings the SYSTEM diary rows into line with what the generator builds now, matching

@@ -69,8 +69,7 @@ namespace GALRENO.CentralServices.CN
 			}
 
 			// Key may be null here. GetValue then returns null for every name instead of throwing.
-			MatchedValueSet matchedSet = new MatchedValueSet(set, key);
-			return matchedSet;
+			return new MatchedValueSet(set, key);
 		}
 
 		/// <summary>
@@ -115,8 +114,7 @@ namespace GALRENO.CentralServices.CN
 				key = (CnInitialValueKey)session.RetrieveObject(strSql, typeof(CnInitialValueKey));
 			}
 
-			MatchedValueSet matchedSet = new MatchedValueSet(set, key);
-			return matchedSet;
+			return new MatchedValueSet(set, key);
 		}
 	}
 
@@ -213,8 +211,7 @@ namespace GALRENO.CentralServices.CN
                     + " repeating value lists in the key.", "iRepeatIndex");
             // This throws UniformException when the set has no names or strName is not among them.
             int iPos = getNameIndex(strName);
-            string strValOut = GetValue(iRepeatIndex, iPos);
-            return strValOut;
+            return GetValue(iRepeatIndex, iPos);
         }
 
         /// <summary>
@@ -278,17 +275,16 @@ namespace GALRENO.CentralServices.CN
             char repeatMarker = (char)21;
             //Attribute separator char
             char attSep = (char)27;
-            int iRepValues = 0;
-            int iOtherValues = 0;
-            string strTemp = Key.ValueList;
-            string[] asplit = strTemp.Split(attSep);
+            int iListCount = 0;
+            int iValuesPerList = 0;
+            string[] strSegments = Key.ValueList.Split(attSep);
             System.Collections.ArrayList valueList = new System.Collections.ArrayList();
-            for (int i = 0; i < asplit.Length; i++)
+            for (int i = 0; i < strSegments.Length; i++)
             {
                 string strVal = null;
-                if (asplit[i].EndsWith(repeatMarker.ToString()))
+                if (strSegments[i].EndsWith(repeatMarker.ToString()))
                 {
-                    strVal = asplit[i];
+                    strVal = strSegments[i];
                     strVal = strVal.Remove(strVal.Length - 1, 1);
                     // An empty slot is stored as null, so GetValue returns null for it.
                     if (strVal == "")
@@ -297,25 +293,25 @@ namespace GALRENO.CentralServices.CN
                 }
                 else
                 {
-                    if (iOtherValues == 0)
-                        iOtherValues = i;
-                    iRepValues++;
+                    if (iValuesPerList == 0)
+                        iValuesPerList = i;
+                    iListCount++;
                 }
             }
 
-            string[,] initValuesArray = new string[iRepValues, iOtherValues];
+            string[,] initValuesArray = new string[iListCount, iValuesPerList];
             int j = 0;
             int k = 0;
-            foreach (string vals in valueList)
+            foreach (string strValue in valueList)
             {
-                // Values fill the grid row by row, and a new list starts after every iOtherValues
+                // Values fill the grid row by row, and a new list starts after every iValuesPerList
                 // values.
-                if (j != 0 && j % (iOtherValues) == 0 && j >= (iOtherValues))
+                if (j != 0 && j % (iValuesPerList) == 0 && j >= (iValuesPerList))
                 {
                     k++;
                     j = 0;
                 }
-                initValuesArray[k, j] = vals;
+                initValuesArray[k, j] = strValue;
                 j++;
             }
             return initValuesArray;

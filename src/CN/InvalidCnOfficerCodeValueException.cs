@@ -64,9 +64,9 @@ namespace GALRENO.CentralServices.CN
 
                 // if TeamCode not specified then do not include it in message
                 if (TeamCode != null)
-                    message = string.Format(" OfficerCode: {0}, TeamCode: {1}", (object)OfficerCode, (object)TeamCode);
+                    message = string.Format(" OfficerCode: {0}, TeamCode: {1}", OfficerCode, TeamCode);
                 else
-                    message = string.Format(" OfficerCode: {0}", (object)OfficerCode);
+                    message = string.Format(" OfficerCode: {0}", OfficerCode);
 
                 return base.Message + message;
             }
