@@ -30,7 +30,7 @@ namespace GALRENO.CentralServices
 		public static decimal MakeParentCountPrimaryKey(PersistenceSession session, ParentCountColumnPrimaryKey pkeyDef,
 			object domainObject, string strDatabaseID)
 		{
-			ClassToDbMap parentMap = ORMetadataServer.GetClassToDbMap(domainObject.GetType());
+			ClassToDbMap domainObjectMap = ORMetadataServer.GetClassToDbMap(domainObject.GetType());
 
 			//Build an sql string to achieve...
 			//CLOSETYP -> CLOSETYP.CLOSE_RID ,CLOSURE.CLOSE_RID -> CLOSURE.CLOSE_RID
@@ -44,11 +44,11 @@ namespace GALRENO.CentralServices
 			// ChildKeyColumn in its root table. The mappings are joined with AND.
 			foreach(KeyMapping m in pkeyDef.Join.KeyMappings)
 			{
-				memberMapForColumn = parentMap.GetMemberMapByColumnName(m.ChildKeyColumn,parentMap.RootTableName);
+				memberMapForColumn = domainObjectMap.GetMemberMapByColumnName(m.ChildKeyColumn,domainObjectMap.RootTableName);
 				if(memberMapForColumn==null)
 				{
 					throw new ORMetadataException("Could not retrieve MemberToColumnMap for column \"" 
-						+ parentMap.RootTableName + "." + m.ChildKeyColumn + "\".");
+						+ domainObjectMap.RootTableName + "." + m.ChildKeyColumn + "\".");
 				}
 				columnVal = ValueMapper.ObjectValueToSqlFormattedString(domainObject,memberMapForColumn);
 				if (first)

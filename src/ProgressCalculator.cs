@@ -24,7 +24,7 @@ namespace GALRENO.CentralServices
         /// The flag is set when the time remaining is at most this fraction of the target. For
         /// example, a 24-hour target is flagged once 6 hours or fewer remain (24 * 0.25 = 6).
         /// </summary>
-        private const double m_TargetResponseTimeExceededAt = 0.25f;
+        private const double m_TargetResponseTimeExceededAt = 0.25;
 
         
         /// <summary>
@@ -69,7 +69,7 @@ namespace GALRENO.CentralServices
         /// Find the progress indicator dates and time periods for a given request
         /// </summary>
         /// <param name="progressObj">ProgressIndicator object instance</param>
-        /// <param name="bRecordIsNew">True, if pData is not yet committed to the database</param>
+        /// <param name="bRecordIsNew">True, if progressObj is not yet committed to the database</param>
         /// <param name="strDatabaseID">Database identifier for the database which contains the progress indicator periods</param>
         public static void SetProgressValues(IHasProgressIndic progressObj, bool bRecordIsNew, string strDatabaseID)
         {
@@ -112,12 +112,12 @@ namespace GALRENO.CentralServices
 
             // A period that fails validation gets no target date, and its elapsed time falls back
             // to the default hour interval.
-            bool wasShortCut1 = !validatePeriodVal(strTargetResponsePeriod);
-            bool wasShortCut2 = !validatePeriodVal(strTargetResolvePeriod);
+            bool bResponsePeriodInvalid = !validatePeriodVal(strTargetResponsePeriod);
+            bool bResolvePeriodInvalid = !validatePeriodVal(strTargetResolvePeriod);
 
             //calculate target dates for response and resolve
             DateTime datProgress;
-            if ( !(wasShortCut1) && recYieldsResponseTime )
+            if ( !(bResponsePeriodInvalid) && recYieldsResponseTime )
             {
                 targetResponsePeriod = GetPeriodType(strTargetResponsePeriod);
                 datProgress = calculateProgressDate(datRec4Response, targetResponsePeriod, strDatabaseID);
@@ -132,7 +132,7 @@ namespace GALRENO.CentralServices
                 targetResponsePeriod.IntervalType = String.Empty;
                 progressObj.TargetResponseDateTime = NullableTypes.NullableDateTime.Null;
             }
-            if ( !(wasShortCut2) && recYieldsResolveTime )
+            if ( !(bResolvePeriodInvalid) && recYieldsResolveTime )
             {
                 targetResolvePeriod = GetPeriodType(strTargetResolvePeriod);
                 datProgress = calculateProgressDate(datRec4Resol, targetResolvePeriod, strDatabaseID);
@@ -155,7 +155,7 @@ namespace GALRENO.CentralServices
 
                 if (!isNullRespDate && recYieldsResponseTime)
                 {
-                    if (wasShortCut1)
+                    if (bResponsePeriodInvalid)
                         strIntervalType = m_scDEFAULT_INTERVALTYPE;
                     else
                         strIntervalType = targetResponsePeriod.IntervalType;
@@ -184,7 +184,7 @@ namespace GALRENO.CentralServices
 
                 if (!isNullResolDate && recYieldsResolveTime)
                 {
-                    if (wasShortCut2)
+                    if (bResolvePeriodInvalid)
                         strIntervalType = m_scDEFAULT_INTERVALTYPE;
                     else
                         strIntervalType = targetResolvePeriod.IntervalType;
@@ -211,7 +211,7 @@ namespace GALRENO.CentralServices
         /// <summary>
         /// Calculate the time remaining until target response time.
         /// </summary>
-        /// <param name="progressObj">IHasProgressIndicator object instance</param>
+        /// <param name="progressObj">IHasProgressIndic object instance</param>
         /// <param name="strDatabaseID">Database instance for performing working days calcs and performing database lookups.</param>
         public static void SetTimeRemaining(IHasProgressIndic progressObj, string strDatabaseID)
         {
@@ -226,36 +226,36 @@ namespace GALRENO.CentralServices
                 strResponsePeriod = strResponsePeriod.Trim();
             }
 
-            bool wasShortCut = !validatePeriodVal(strResponsePeriod);
+            bool bPeriodInvalid = !validatePeriodVal(strResponsePeriod);
 
-            if (wasShortCut || progressObj.ReceivedDateTimeForResponseTimeCalc.IsNull || StringUtils.StringIsNullOrEmpty(strResponsePeriod))
+            if (bPeriodInvalid || progressObj.ReceivedDateTimeForResponseTimeCalc.IsNull || StringUtils.StringIsNullOrEmpty(strResponsePeriod))
                 return;
 
             DateTime datRec = progressObj.ReceivedDateTimeForResponseTimeCalc.Value;
-            bool bOverTenPercent = false;
+            bool bTimeExceeded = false;
 
             ProgressCalculator.PeriodType tpPeriod = GetPeriodType(strResponsePeriod);
 
-            long lngElapsed = 0;
+            long lngTimeRemaining = 0;
 
             // calculateTimeRemaining sets the flag through the ref argument. For a negative
             // duration it returns 0 and leaves the flag false.
-            lngElapsed = calculateTimeRemaining(ref tpPeriod, ref bOverTenPercent, datRec, strDatabaseID);
+            lngTimeRemaining = calculateTimeRemaining(ref tpPeriod, ref bTimeExceeded, datRec, strDatabaseID);
             
             // The text is the count, a space and the unit, with "s" added for counts above 1. For
             // example, 3 gives "3 hours" and 1 gives "1 hour".
             String strTimeRemaining =
-                lngElapsed.ToString()
+                lngTimeRemaining.ToString()
                 + " "
                 + formatIntervalType(tpPeriod.IntervalType);
-            if (Convert.ToInt32(lngElapsed) > 1)
+            if (Convert.ToInt32(lngTimeRemaining) > 1)
                 strTimeRemaining += "s";
 
 
             // This is a sub to calculate how many minutes remain. Not needed at this time.
-            long minRemaining = calculateMinRemaining(tpPeriod.IntervalType, lngElapsed);
+            long minRemaining = calculateMinRemaining(tpPeriod.IntervalType, lngTimeRemaining);
 
-            progressObj.TargetResponseTimeExceeded = bOverTenPercent;	//Set the Target Resp. exceeded flag
+            progressObj.TargetResponseTimeExceeded = bTimeExceeded;	//Set the Target Resp. exceeded flag
             progressObj.PeriodUntilTargetResponse = strTimeRemaining;	//Set the Time Remaining
         }
 
@@ -279,9 +279,7 @@ namespace GALRENO.CentralServices
 
             ProgressCalculator.PeriodType tpPeriod = GetPeriodType(strPeriodVal);
 
-            DateTime datReturn = calculateProgressDate(datStart, tpPeriod, strDatabaseID);
-
-            return datReturn;
+            return calculateProgressDate(datStart, tpPeriod, strDatabaseID);
         }
 
         /// <summary>
@@ -313,7 +311,7 @@ namespace GALRENO.CentralServices
                 {
                     case UniformIntervalType.Minute:
                         //Minutes
-                        tpReturn.IntervalType = "n";	//There is no UNI-diff interval of "N", must use "n".
+                        tpReturn.IntervalType = "n";	//There is no DateDiff interval of "N", must use "n".
                         break;
                     case UniformIntervalType.Hour:
                         //Hours
@@ -454,26 +452,26 @@ namespace GALRENO.CentralServices
                                                       PeriodType period, 
                                                       string strDatabaseID)
         {
-            DateTime retult;
+            DateTime datResult;
 
             if (period.PeriodDuration < 0)
             {
-                retult = System.DateTime.Now;
+                datResult = System.DateTime.Now;
             }
             else if (period.IntervalType == "xw")
             {
-                retult = WorkingDaysCalculator.DateAddWorkingDays(datReceived, period.PeriodDuration, strDatabaseID);
+                datResult = WorkingDaysCalculator.DateAddWorkingDays(datReceived, period.PeriodDuration, strDatabaseID);
             }
             else
             {
                 // Month adds keep the day of the month where possible. For example, 31 January
                 // plus "M1" gives the last day of February.
-                retult = DateAndTime.DateAdd(period.IntervalType, 
+                datResult = DateAndTime.DateAdd(period.IntervalType, 
                                                          period.PeriodDuration, 
                                                          datReceived);
             }
 
-            return retult;
+            return datResult;
         }
 
         /// <summary>

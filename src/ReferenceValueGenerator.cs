@@ -34,7 +34,7 @@ namespace GALRENO.CentralServices
         /// text.
         /// </summary>
         private const string REFVAL_SYNTAX_DIRECTIVES = "CYTZ";
-        private const string REFVAL_SYNTAX_DIRECTIVE__CALENDARYEAR = "Y";
+        private const string REFVAL_SYNTAX_DIRECTIVE_CALENDARYEAR = "Y";
         private const string REFVAL_SYNTAX_DIRECTIVE_CASETYPE = "T";
         private const string REFVAL_SYNTAX_DIRECTIVE_COUNTER = "C";
         private const string REFVAL_SYNTAX_DIRECTIVE_FINANCIALYEAR = "Z";
@@ -154,23 +154,23 @@ namespace GALRENO.CentralServices
             }
 
             // Looks up the row for the exact case type first, then the module's "ANY" row.
-            SC.CounterName ctx = getCounterNameForModuleAndCaseType
+            SC.CounterName counterName = getCounterNameForModuleAndCaseType
                                     (session, refValPrimaryKeyDef.ModuleCode, strRecClass);
 
             string strRefSyntax = null;
             string strCounterName = null;
             // Syntax and counter name fall back separately, so a row with a syntax but no counter
             // name still gets the default counter name.
-            if (ctx == null || ctx.RefValSyntax == null)
+            if (counterName == null || counterName.RefValSyntax == null)
             {
                 strRefSyntax = DEFAULT_REFVAL_SYNTAX;
             }
             else
             {
-                strRefSyntax = ctx.RefValSyntax;
+                strRefSyntax = counterName.RefValSyntax;
             }
 
-            if (ctx == null || ctx.CntrName == null)
+            if (counterName == null || counterName.CntrName == null)
             {
                 // For module code PL this gives "PLREC^Y". The ^Y is expanded before the counter
                 // is read, e.g. "PLREC24", so each calendar year has its own counter name.
@@ -178,7 +178,7 @@ namespace GALRENO.CentralServices
             }
             else
             {
-                strCounterName = ctx.CntrName;
+                strCounterName = counterName.CntrName;
             }
 
             // Counter replacement is allowed only at this level. The nested expansion of the
@@ -425,7 +425,7 @@ namespace GALRENO.CentralServices
                 valCount = Convert.ToInt32(strNumberVal);
             }
 
-            if (strDirectiveChar == ReferenceValueGenerator.REFVAL_SYNTAX_DIRECTIVE__CALENDARYEAR || strDirectiveChar == ReferenceValueGenerator.REFVAL_SYNTAX_DIRECTIVE_FINANCIALYEAR)
+            if (strDirectiveChar == ReferenceValueGenerator.REFVAL_SYNTAX_DIRECTIVE_CALENDARYEAR || strDirectiveChar == ReferenceValueGenerator.REFVAL_SYNTAX_DIRECTIVE_FINANCIALYEAR)
             {
                 if (valCount >= 4)
                 {
@@ -461,11 +461,11 @@ namespace GALRENO.CentralServices
 
             switch (strDirectiveChar)
                 {
-	                case REFVAL_SYNTAX_DIRECTIVE__CALENDARYEAR:
+	                case REFVAL_SYNTAX_DIRECTIVE_CALENDARYEAR:
                         iYear = System.DateTime.Today.Year;
                         // The token is rebuilt from the width text as written, so "^05C" is
                         // matched exactly and not as "^5C".
-                        strOldRefval = "^" + strNumberVal + strDirectiveChar;
+                        strOldRefval = HAT_CHAR + strNumberVal + strDirectiveChar;
                         // Takes the last valCount digits, e.g. 2024 with width 2 gives "24". The
                         // cap of 4 keeps this in range.
                         strNewRefval = iYear.ToString().Substring(iYear.ToString().Length - valCount, valCount);
@@ -478,12 +478,12 @@ namespace GALRENO.CentralServices
                             iYear = iYear - 1;
                         }
 
-                        strOldRefval = "^" + strNumberVal + strDirectiveChar;
+                        strOldRefval = HAT_CHAR + strNumberVal + strDirectiveChar;
                         strNewRefval = iYear.ToString().Substring(iYear.ToString().Length - valCount, valCount);
                         break;
 
                     case REFVAL_SYNTAX_DIRECTIVE_CASETYPE:
-                        strOldRefval = "^" + strNumberVal + strDirectiveChar;
+                        strOldRefval = HAT_CHAR + strNumberVal + strDirectiveChar;
                         // Keeps the leftmost characters, e.g. "HOUSE" with ^3T gives "HOU".
                         strNewRefval = strCaseType.Substring(0, valCount);
                         break;
@@ -502,7 +502,7 @@ namespace GALRENO.CentralServices
                         // Each ^C expansion advances the database counter.
                         string strCounterVal = ReferenceValueGenerator.GetAndIncrementCounterValue(session, strCounterName);
 
-                        strOldRefval = "^" + strNumberVal + strDirectiveChar;
+                        strOldRefval = HAT_CHAR + strNumberVal + strDirectiveChar;
 
                         // A longer value keeps its rightmost digits, e.g. 1234567 at width 5 gives
                         // "34567". A shorter one is zero-padded, e.g. 42 gives "00042". Nine zeros
@@ -518,7 +518,7 @@ namespace GALRENO.CentralServices
 
                         break;
                     default:
-                        strOldRefval = "^" + strDirectiveChar;
+                        strOldRefval = HAT_CHAR + strDirectiveChar;
                         strNewRefval = string.Empty;
                         break;
 	           }
@@ -560,12 +560,12 @@ namespace GALRENO.CentralServices
         /// </summary>
         private static SC.CounterName getCounterNameForModuleAndCaseType(PersistenceSession session, string strSubSys, string strCaseType)
         {
-            SC.CounterName ctx = getCounterNameFromDb(session, strSubSys, strCaseType);
-            if (ctx == null)
+            SC.CounterName counterName = getCounterNameFromDb(session, strSubSys, strCaseType);
+            if (counterName == null)
             {
-                ctx = getCounterNameFromDb(session, strSubSys, "ANY");
+                counterName = getCounterNameFromDb(session, strSubSys, "ANY");
             }
-            return ctx;
+            return counterName;
         }
 
 
@@ -581,8 +581,7 @@ namespace GALRENO.CentralServices
             string strSafeCaseType = (strCaseType == null) ? null : SqlFormatter.EscapeApostrophes(strCaseType);
             strSql = "SELECT * FROM SCCNTRNAME WHERE SUBSYS='" + strSafeSubSys + "' AND RECCLASS='" + strSafeCaseType + "'";
             // The caller treats a null result as no matching row.
-            SC.CounterName ctx = (SC.CounterName)session.RetrieveObject(strSql, typeof(SC.CounterName));
-            return ctx;
+            return (SC.CounterName)session.RetrieveObject(strSql, typeof(SC.CounterName));
         }
 
         #endregion Private Methods

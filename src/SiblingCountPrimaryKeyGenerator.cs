@@ -71,30 +71,30 @@ namespace GALRENO.CentralServices
         {
             ClassToDbMap autoGenPKTableMap = ORMetadataServer.GetClassToDbMap(domainObject.GetType());
 
-            MemberToColumnMap[] sibPKeys = autoGenPKTableMap.GetPrimaryKeyMemberMaps((string)null);
+            MemberToColumnMap[] sibPKeys = autoGenPKTableMap.GetPrimaryKeyMemberMaps(null);
 
             // build partial WHERE clause
-            string strWhereClausePart = null;
-            bool bPKeyMatchB4 = true;
+            string strColumnValue = null;
+            bool bFirstCondition = true;
             string strAutoGenPKeyWhereClause = " WHERE ";
             foreach(MemberToColumnMap m in sibPKeys)
             {
                 // Every other primary-key column becomes a filter.
                 if (pkeyDef.CountColumnName != m.ColumnName)
                 {
-                    strWhereClausePart = ValueMapper.ObjectValueToSqlFormattedString(domainObject, m);
+                    strColumnValue = ValueMapper.ObjectValueToSqlFormattedString(domainObject, m);
                     
-                    if (!bPKeyMatchB4)
+                    if (!bFirstCondition)
                     {
                         strAutoGenPKeyWhereClause += " AND ";
                     }
                     
-                    strAutoGenPKeyWhereClause += m.ColumnName + "=" + strWhereClausePart;
+                    strAutoGenPKeyWhereClause += m.ColumnName + "=" + strColumnValue;
                 }
 
-                if (bPKeyMatchB4 && strWhereClausePart != null)
+                if (bFirstCondition && strColumnValue != null)
                 {
-                    bPKeyMatchB4 = false;
+                    bFirstCondition = false;
                 }
             }
 

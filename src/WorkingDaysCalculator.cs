@@ -55,7 +55,7 @@ namespace GALRENO.CentralServices
                 lWeeks = iInterval / 5;			//How many weeks
                 lDays = iInterval - (lWeeks * 5);	//How many remaining days
                 retval = retval.AddDays(lWeeks * 7);	//Change what weekday we're on, take weekends into account.
-                DateTime datTmp = retval.AddDays((double)lDays);
+                DateTime datTmp = retval.AddDays(lDays);
                 if (datTmp.DayOfWeek == DayOfWeek.Saturday || datTmp.DayOfWeek == DayOfWeek.Sunday)
                 {
                     retval = datTmp.AddDays(2);	//If the start date plus the number of remaining days is on a weekend, move two days on.
@@ -102,10 +102,10 @@ namespace GALRENO.CentralServices
             // one working day in the direction of travel.
             if (iInterval != 0)
             {
-                int iTmp = bForward ? getHolidayCountFromDB(datFrom, retval, strDatabaseID) : getHolidayCountFromDB(retval, datFrom, strDatabaseID);
+                int iHolidayCount = bForward ? getHolidayCountFromDB(datFrom, retval, strDatabaseID) : getHolidayCountFromDB(retval, datFrom, strDatabaseID);
                 //msg has days when the company is closed.
 
-                while (iTmp-- > 0)
+                while (iHolidayCount-- > 0)
                     if (bForward)
                         retval = retval.AddDays(retval.DayOfWeek == DayOfWeek.Friday ? 3 : 1);
                     else
@@ -137,7 +137,7 @@ namespace GALRENO.CentralServices
             }
 
             //Calculate the interval between the two dates in weeks.
-            lCalDiff = DateAndTime.DateDiff(("w"), datFrom, datTo, FirstDayOfWeek.Monday, FirstWeekOfYear.Jan1);
+            lCalDiff = DateAndTime.DateDiff("w", datFrom, datTo, FirstDayOfWeek.Monday, FirstWeekOfYear.Jan1);
 
             //Build a start-date with the week readjusted to match work-weeks.
             datTest = DateAndTime.DateAdd("ww", lCalDiff, datFrom);
@@ -153,7 +153,7 @@ namespace GALRENO.CentralServices
                     iCount++;
                 }
 
-                datTest = DateAndTime.DateAdd(("d"), 1, datTest);
+                datTest = DateAndTime.DateAdd("d", 1, datTest);
             }
 
             //Our result is the calendar interval converted to work-weeks, plus the count of
@@ -164,11 +164,11 @@ namespace GALRENO.CentralServices
             if (lResult != 0)
             {
                 // Closure days between the two dates, both ends included, are subtracted.
-                long iTmp;
-                iTmp = getHolidayCountFromDB(datFrom, datTo, strDatabaseID);
+                long lHolidayCount;
+                lHolidayCount = getHolidayCountFromDB(datFrom, datTo, strDatabaseID);
                 //msg has days when the company is closed.
 
-                lResult = lResult - iTmp;
+                lResult = lResult - lHolidayCount;
             }
 
             return lResult;
@@ -184,40 +184,40 @@ namespace GALRENO.CentralServices
             string strStartDateUni = SqlFormatter.DateAsOraToDateString(datFrom);
             string strEndDateUni = SqlFormatter.DateAsOraToDateString(datTo);
 
-            //get working days count
+            //get closure days count
             String strSql = "SELECT COUNT(*) AS COUNT FROM CNNWDATE "
                 + "WHERE NWDATE BETWEEN " + strStartDateUni
                 + "AND " + strEndDateUni
                 + "AND NWDAY = 'T'";
             OleDbConnection oconUniformDB = ConnectionFactory.CreateOledbConnection(strDatabaseID);
-            OleDbDataReader idrWorkingDays = OleDbHelper.ExecuteReader(oconUniformDB, System.Data.CommandType.Text, strSql);
-            Int32 iWorkingDays = 0;
+            OleDbDataReader idrHolidays = OleDbHelper.ExecuteReader(oconUniformDB, System.Data.CommandType.Text, strSql);
+            Int32 iHolidayCount = 0;
             try
             {
-                if (idrWorkingDays.Read())
+                if (idrHolidays.Read())
                 {
-                    int iCountCol = idrWorkingDays.GetOrdinal("COUNT");
-                    decimal dWorkingDays = (decimal)idrWorkingDays.GetDecimal(iCountCol);
-                    if (dWorkingDays > int.MaxValue)
+                    int iCountCol = idrHolidays.GetOrdinal("COUNT");
+                    decimal dHolidayCount = idrHolidays.GetDecimal(iCountCol);
+                    if (dHolidayCount > int.MaxValue)
                     {
                         throw new UniformException("Error calculating working days.  Retrieved working days exceeds maximum value of "
                                                 + int.MaxValue.ToString() + ".");
                     }
 
-                    iWorkingDays = (int)dWorkingDays;
+                    iHolidayCount = (int)dHolidayCount;
                 }
                 else
                 {
-                    iWorkingDays = 0;
+                    iHolidayCount = 0;
                 }
             }
             finally
             {
                 // The reader is closed even if reading or the range check throws.
-                idrWorkingDays.Close();
+                idrHolidays.Close();
             }
 
-            return iWorkingDays;
+            return iHolidayCount;
         }
 
         #endregion publics
