@@ -1,4 +1,4 @@
-// J15: application log rows, property links and a property's application history through ApplicationLogManager.
+// Application log rows, property links and a property's application history through ApplicationLogManager.
 using System;
 using System.Collections;
 using System.Linq;

@@ -1,4 +1,4 @@
-// J16: audit records through AuditManager, by the site's SCSITEPREF.AUDITFLAG; AuditItem's action codes.
+// Audit records through AuditManager, by the site's SCSITEPREF.AUDITFLAG; AuditItem's action codes.
 using System;
 using System.Linq;
 using GALRENO.CentralServices.CN;

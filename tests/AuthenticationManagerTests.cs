@@ -1,4 +1,4 @@
-// J20: authentication managers over LoginEngine; credentials kept in the ASP.NET session (System.Web under Mono).
+// Authentication managers over LoginEngine; credentials kept in the ASP.NET session (System.Web under Mono).
 using System;
 using System.Configuration;
 using System.IO;

@@ -1,4 +1,4 @@
-// J1: code lists through CnCodeManager on the database.
+// Code lists through CnCodeManager on the database.
 using System.Collections;
 using System.Linq;
 using GALRENO.CentralServices.CN;

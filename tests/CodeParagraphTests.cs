@@ -1,4 +1,4 @@
-// J2: code paragraphs through CnCodeParagraphManager and CnCodeParagraph on the database.
+// Code paragraphs through CnCodeParagraphManager and CnCodeParagraph on the database.
 using System;
 using GALRENO.CentralServices.CN;
 using Xunit;

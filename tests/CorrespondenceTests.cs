@@ -1,4 +1,4 @@
-// J13: correspondence through CorrespondenceManager on the database.
+// Correspondence through CorrespondenceManager on the database.
 using System;
 using System.Linq;
 using GALRENO.CentralServices.CN;

@@ -1,4 +1,4 @@
-// J3: counters in CNCOUNTER through CnCounter and the counter routine behind reference values.
+// Counters in CNCOUNTER through CnCounter and the counter routine behind reference values.
 using GALRENO.CentralServices.CN;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// J14: diary items through DiaryManager on the database, over a caller's IGeneratesDiaryItems.
+// Diary items through DiaryManager on the database, over a caller's IGeneratesDiaryItems.
 using System;
 using System.Collections;
 using System.Globalization;

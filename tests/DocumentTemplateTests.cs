@@ -1,4 +1,4 @@
-// J6: document templates through CnDocumentTemplateManager on the database.
+// Document templates through CnDocumentTemplateManager on the database.
 using System;
 using System.Text;
 using GALRENO.CentralServices.CN;

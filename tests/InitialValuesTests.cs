@@ -1,4 +1,4 @@
-// J8: initial values through InitialValuesGenerator and CnInitialValuesManager on the database.
+// Initial values through InitialValuesGenerator and CnInitialValuesManager on the database.
 using System;
 using System.Collections;
 using GALRENO.CentralServices.CN;

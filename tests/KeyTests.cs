@@ -1,4 +1,4 @@
-// J5: technical keys and primary keys of each kind through TechnicalKeyGenerator and PrimaryKeyGenerator, for a
+// Technical keys and primary keys of each kind through TechnicalKeyGenerator and PrimaryKeyGenerator, for a
 // calling module's domain classes (mapped in TestMapping.xml, tables made by Tables()).
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// J19: login sessions through LoginEngine (the licence check stays in force and refuses).
+// Login sessions through LoginEngine (the licence check stays in force and refuses).
 using System;
 using GALRENO.CentralServices.SC;
 using GALRENO.UniformAppServices;

@@ -1,4 +1,4 @@
-// J9: name case through CnNameCaseManager on the database.
+// Name case through CnNameCaseManager on the database.
 using System;
 using GALRENO.CentralServices.CN;
 using Xunit;

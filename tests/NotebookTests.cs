@@ -1,4 +1,4 @@
-// J7: notebooks through CnNotebookManager on the database.
+// Notebooks through CnNotebookManager on the database.
 using System;
 using GALRENO.CentralServices.CN;
 using GALRENO.UniformAppServices;

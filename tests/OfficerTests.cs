@@ -1,4 +1,4 @@
-// J12: officers through CnOfficerCodeManager on the database.
+// Officers through CnOfficerCodeManager on the database.
 using System;
 using System.Linq;
 using GALRENO.CentralServices.CN;

@@ -1,4 +1,4 @@
-// J11: progress indicators through ProgressCalculator over a caller's IHasProgressIndic.
+// Progress indicators through ProgressCalculator over a caller's IHasProgressIndic.
 using System;
 using GALRENO.UniformAppServices;
 using NullableTypes;

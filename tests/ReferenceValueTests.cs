@@ -1,4 +1,4 @@
-// J4: reference values through ReferenceValueGenerator, with the syntax and counter in SCCNTRNAME.
+// Reference values through ReferenceValueGenerator, with the syntax and counter in SCCNTRNAME.
 using System;
 using System.Reflection;
 using GALRENO.CentralServices.SC;

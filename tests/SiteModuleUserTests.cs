@@ -1,4 +1,4 @@
-// J18: site, module and user information through SiteInfoCache, ModuleHelper, ModuleFlagManager, ModuleLicenceCache, UserHelper.
+// Site, module and user information through SiteInfoCache, ModuleHelper, ModuleFlagManager, ModuleLicenceCache, UserHelper.
 using System;
 using System.Linq;
 using GALRENO.CentralServices.SC;

@@ -1,4 +1,4 @@
-// J17: user-defined screens, their field definitions and a module's field values through UserDefinedScreenManager.
+// User-defined screens, their field definitions and a module's field values through UserDefinedScreenManager.
 using System;
 using System.Linq;
 using GALRENO.CentralServices.UserDefinedScreens;

@@ -1,4 +1,4 @@
-// J10: working days and closure days through WorkingDaysCalculator and CnNonWorkDate on the database.
+// Working days and closure days through WorkingDaysCalculator and CnNonWorkDate on the database.
 using System;
 using GALRENO.CentralServices.CN;
 using GALRENO.UniformAppServices;

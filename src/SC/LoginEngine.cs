@@ -373,8 +373,7 @@ namespace GALRENO.CentralServices.SC
         private UserLoginRecord retrieveUserLoginRecord( string strUserName )
         {
             string strStatement = "SELECT * FROM SCLOGIN WHERE UPPER(USERNAME) = '" + SqlFormatter.EscapeApostrophes( strUserName.ToUpper() ) + "'";
-            UserLoginRecord userLoginRec = (UserLoginRecord)m_session.RetrieveObject ( strStatement , typeof( UserLoginRecord ) );
-            return userLoginRec;
+            return (UserLoginRecord)m_session.RetrieveObject ( strStatement , typeof( UserLoginRecord ) );
         }
 
         private string encryptPassword( string strPassword )

@@ -35,9 +35,9 @@ namespace GALRENO.CentralServices.SC
 		}
         public static Module[] GetModulesDetails(PersistenceSession session)
         {
-            Persistence.QueryObjects.SelectStatement select = new SelectStatement();
-            Persistence.QueryObjects.Expression expression = new Expression();
-            Module[] module = null;
+            SelectStatement select = new SelectStatement();
+            Expression expression = new Expression();
+            Module[] modules = null;
             try
             {
                 select.LoadColumnAndTableListsFromClassMap
@@ -45,7 +45,7 @@ namespace GALRENO.CentralServices.SC
                 select.SearchCondition = new SearchByExpression(expression);
 
                 Type type = typeof(Module);
-                module = (Module[])session.RetrieveObjectListWithChildren(select, type).ToArray(type);
+                modules = (Module[])session.RetrieveObjectListWithChildren(select, type).ToArray(type);
             }
             catch (Exception ex)
             {
@@ -57,7 +57,7 @@ namespace GALRENO.CentralServices.SC
                 throw;
             }
 
-            return module;
+            return modules;
         }
 	}
 }

@@ -44,9 +44,7 @@ namespace GALRENO.CentralServices.SC{
 		{
 			SelectStatement select = new SelectStatement ( "SELECT * FROM SCMODFLAG WHERE SUBSYS='" + SqlFormatter.EscapeApostrophes( strSubSys ) + "' AND MODFLAGID='" + SqlFormatter.EscapeApostrophes( strModFlagID ) + "'" );
 
-			ModuleFlag flag = (ModuleFlag) session.RetrieveObject ( select , typeof( ModuleFlag ) );
-
-			return flag;
+			return (ModuleFlag) session.RetrieveObject ( select , typeof( ModuleFlag ) );
 		}
 
 		public static bool IsPropertyDatabaseLinkEnabled ( PersistenceSession session , string strSubSys ) 

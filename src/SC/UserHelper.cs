@@ -13,16 +13,14 @@ namespace GALRENO.CentralServices.SC
 		{
 			string strStatement = "SELECT * FROM SCUSER WHERE USERNAME='" + SqlFormatter.EscapeApostrophes( strUserName ) + "'";
 
-            UniformUser user = (UniformUser)session.RetrieveObjectWithChildren(strStatement, typeof(UniformUser));
-			return user;
+            return (UniformUser)session.RetrieveObjectWithChildren(strStatement, typeof(UniformUser));
 		}
 
 		public static UniformUser GetUserByUserNum( int iUserNum , PersistenceSession session)
 		{
 			string strStatement = "SELECT * FROM SCUSER WHERE USERNUM=" + iUserNum;
 
-			UniformUser user = (UniformUser)session.RetrieveObjectWithChildren( strStatement , typeof( UniformUser ) );
-			return user;
+			return (UniformUser)session.RetrieveObjectWithChildren( strStatement , typeof( UniformUser ) );
 		}
 
 		public static int GetLoggedInModuleUserCount( string strModuleCode , PersistenceSession session ) 

@@ -32,9 +32,7 @@ namespace GALRENO.CentralServices.UserDefinedScreens
 				throw new ArgumentOutOfRangeException("screenName", screenName, "User Defined Screen Name cannot be longer than 12 characters");
 			}
 			SelectStatement qStmnt = SelectStatementBuilder.BuildStatementWithNewBasicPredicate( typeof(UserDefinedScreen), "SCREENNAME", ValueComparisonOperator.Equals, SqlFormatter.WrapStringWithApostrophes(screenName.ToUpper()));
-			UserDefinedScreen retScr = (UserDefinedScreen) session.RetrieveObjectWithChildren(qStmnt, typeof(UserDefinedScreen));
-
-			return retScr;
+			return (UserDefinedScreen) session.RetrieveObjectWithChildren(qStmnt, typeof(UserDefinedScreen));
 		}
 
 		public static UserDefinedScreen FetchUserDefinedScreenAndValues(PersistenceSession session, string screenName, string moduleKey)

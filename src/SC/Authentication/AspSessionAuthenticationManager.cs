@@ -81,7 +81,7 @@ namespace GALRENO.CentralServices.SC.Authentication
             }
         }
 
-        // Overload SetAuthenticationCredentials() so each time credentials are set,
+        // Override SetAuthenticationCredentials() so each time credentials are set,
         //the changes are persisted to the HttpContext.Session
         protected override void SetAuthenticationCredentials(AuthenticationCredentials authCred)
         {
